@@ -733,7 +733,7 @@ public partial class gamestart:MonoBehaviour{
         }
     }
     //effect
-    public IEnumerator FadeOut(GameObject temp,float time, string func,float x=0,float y=0,bool distit=true,object funcp=null)
+    public IEnumerator FadeOut(GameObject temp,float time, string func="",float x=0,float y=0,bool distit=true,object funcp=null)
     {
         mylog("fadeout"+temp.name);
         // scriptnum is captured before any waiting, so after a jump during the fade the final
@@ -808,7 +808,7 @@ public partial class gamestart:MonoBehaviour{
             }
         }
     }
-    IEnumerator FadeIn(GameObject temp,float time, string func,float x=0,float y=0,bool sendclone=false)
+    IEnumerator FadeIn(GameObject temp,float time, string func="",float x=0,float y=0,bool sendclone=false)
     {
         mylog("fadein");
         int nn=0;

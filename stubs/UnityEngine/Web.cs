@@ -1,0 +1,90 @@
+// Stand-in for the Unity engine: WWW, WWWForm and UnityWebRequest, making real HTTP requests.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty)); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+    }
+
+    /// <summary>Sends every request to the setting UNITY_SERVER instead of the host the code names, keeping the path.</summary>
+    internal static class Http
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+
+        internal static string Redirect(string url)
+        {
+            if (string.IsNullOrEmpty(Settings.ServerUrl)) return url;
+            var u = new Uri(url);
+            return Settings.ServerUrl.TrimEnd('/') + u.PathAndQuery;
+        }
+
+        internal static Task<(int status, string body, string error)> Send(string url, WWWForm form, CancellationToken cancel)
+        {
+            Interlocked.Increment(ref Engine.webInFlight);
+            return Task.Run(async () =>
+            {
+                try
+                {
+                    var target = Redirect(url);
+                    var reply = form == null
+                        ? await client.GetAsync(target, cancel)
+                        : await client.PostAsync(target, new FormUrlEncodedContent(form.fields), cancel);
+                    var body = await reply.Content.ReadAsStringAsync(cancel);
+                    return ((int)reply.StatusCode, body, reply.IsSuccessStatusCode ? null : ((int)reply.StatusCode) + " " + reply.ReasonPhrase);
+                }
+                catch (Exception e) { return (0, string.Empty, e.Message); }
+                finally { Interlocked.Decrement(ref Engine.webInFlight); }
+            });
+        }
+    }
+
+    public class WWW : IDisposable
+    {
+        readonly Task<(int status, string body, string error)> task;
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        public WWW(string url) { task = Http.Send(url, null, cancel.Token); }
+        public WWW(string url, WWWForm form) { task = Http.Send(url, form, cancel.Token); }
+        public bool isDone { get { return task.IsCompleted; } }
+        public string text { get { return isDone ? task.Result.body : string.Empty; } }
+        public string error { get { return isDone ? task.Result.error : null; } }
+        public void Dispose() { if (!isDone) cancel.Cancel(); }
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        internal UnityWebRequest request;
+        public override bool isDone { get { return request.isDone; } }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        readonly string url;
+        Task<(int status, string body, string error)> task;
+        public UnityWebRequest(string url) { this.url = url; }
+        public bool isDone { get { return task != null && task.IsCompleted; } }
+        public bool isNetworkError { get { return isDone && task.Result.status == 0; } }
+        public bool isHttpError { get { return isDone && task.Result.status >= 400; } }
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            task = Http.Send(url, null, CancellationToken.None);
+            return new UnityWebRequestAsyncOperation { request = this };
+        }
+        public void Dispose() { }
+    }
+
+    public static class UnityWebRequestAssetBundle
+    {
+        public static UnityWebRequest GetAssetBundle(string uri) { return new UnityWebRequest(uri); }
+    }
+}

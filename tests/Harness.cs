@@ -1,0 +1,46 @@
+// Test helper: starts the stand-in server and the game as the start does, in fresh settings.
+using Example;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public sealed class Harness : IDisposable
+    {
+        public GameServer Server { get; } = GameServer.Start();
+        public Player Player { get; }
+        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>settings: extra environment settings (UNITY_PLATFORM, UNITY_OFFLINE, ...) for this run.</summary>
+        public Harness(params (string name, string value)[] settings)
+        {
+            foreach (var name in new[] { "UNITY_PLATFORM", "UNITY_OFFLINE", "UNITY_VERSION", "UNITY_SCREEN" })
+                Environment.SetEnvironmentVariable(name, null);
+            Environment.SetEnvironmentVariable("UNITY_SERVER", Server.BaseUrl);
+            Environment.SetEnvironmentVariable("UNITY_DATA", data);
+            Environment.SetEnvironmentVariable("UNITY_PREFS", null);
+            Environment.SetEnvironmentVariable("UNITY_SEED", "7");
+            foreach (var (name, value) in settings) Environment.SetEnvironmentVariable(name, value);
+            Player = new Player(Server);
+        }
+
+        /// <summary>Starts the game and runs it to the title.</summary>
+        public Harness Boot() { Player.Boot(); return this; }
+
+        public string Do(string command) { return Player.Command(command); }
+        public string Tree() { return Player.Command("tree"); }
+        public StandIn.Received[] Posted(string file) { return Server.Snapshot().Where(r => r.FileName == file).ToArray(); }
+
+        /// <summary>Fails on any error or exception the engine logged.</summary>
+        public void NoErrors() { Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors)); }
+
+        public void Dispose()
+        {
+            Server.Stop();
+            try { Directory.Delete(data, true); } catch (IOException) { }
+        }
+    }
+}

@@ -1,4 +1,4 @@
-// Stand-in for the Android device (AndroidJavaClass/AndroidJavaObject): a phone signed with its own certificate, whose payment app pays nothing.
+// Stand-in for the Android device (AndroidJavaClass/AndroidJavaObject): a phone signed with its own certificate; any other class (a payment app) only logs its calls and pays nothing.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -11,16 +11,6 @@ namespace UnityEngine
         internal readonly Dictionary<string, object> fields = new Dictionary<string, object>();
 
         public AndroidJavaObject(string className, params object[] args)
-        {
-            this.className = className;
-            if (!StandInPhone.CanCreate(className))
-            {
-                Debug.Log("[android] the stand-in phone has no class " + className);
-            }
-        }
-
-        /// <summary>An object of the stand-in phone itself, made without the unknown-class check.</summary>
-        internal AndroidJavaObject(bool known, string className)
         {
             this.className = className;
         }
@@ -59,9 +49,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The phone behind AndroidJavaObject: the Unity activity, its package manager, the package's
-    /// signing certificate and the payment app. The certificate is the stand-in's own, so its hash
-    /// never matches the one the game expects.
+    /// The phone behind AndroidJavaObject: the Unity activity, its package manager and the package's
+    /// signing certificate. The certificate is the stand-in's own, so its hash never matches the one
+    /// the game expects. Calls to any other class are logged and do nothing.
     /// </summary>
     static class StandInPhone
     {
@@ -70,7 +60,6 @@ namespace UnityEngine
         const string PackageManager = "android.app.ApplicationPackageManager";
         const string PackageInfo = "android.content.pm.PackageInfo";
         const string Signature = "android.content.pm.Signature";
-        const string PaymentApp = "com.meldevik.mm.Alipayact";
         const string PackageName = "com.example.mm";
         const int GetSignatures = 64;
         const int GameCertificateHash = 1057821568;
@@ -93,16 +82,11 @@ namespace UnityEngine
             return hash;
         }
 
-        internal static bool CanCreate(string className)
-        {
-            return className == UnityPlayer || className == PaymentApp;
-        }
-
         internal static object GetStatic(string className, string fieldName)
         {
             if (className == UnityPlayer && fieldName == "currentActivity")
             {
-                return new AndroidJavaObject(true, Activity);
+                return new AndroidJavaObject(Activity);
             }
             Debug.Log("[android] " + className + " has no static field " + fieldName + " on the stand-in phone");
             return null;
@@ -113,16 +97,16 @@ namespace UnityEngine
             switch (target.className + "." + methodName)
             {
                 case Activity + ".getPackageManager":
-                    return new AndroidJavaObject(true, PackageManager);
+                    return new AndroidJavaObject(PackageManager);
                 case Activity + ".getPackageName":
                     return PackageName;
                 case PackageManager + ".getPackageInfo":
                     if (args.Length == 2 && (args[0] as string) == PackageName)
                     {
-                        var info = new AndroidJavaObject(true, PackageInfo);
+                        var info = new AndroidJavaObject(PackageInfo);
                         info.fields["packageName"] = PackageName;
                         bool withSignatures = (Convert.ToInt32(args[1]) & GetSignatures) != 0;
-                        info.fields["signatures"] = withSignatures ? new[] { new AndroidJavaObject(true, Signature) } : null;
+                        info.fields["signatures"] = withSignatures ? new[] { new AndroidJavaObject(Signature) } : null;
                         return info;
                     }
                     Debug.Log("[android] package not found on the stand-in phone: " + (args.Length > 0 ? args[0] : null));
@@ -130,13 +114,7 @@ namespace UnityEngine
                 case Signature + ".hashCode":
                     return certificateHash;
             }
-            if (target.className == PaymentApp)
-            {
-                Debug.Log("[android] " + PaymentApp + "." + methodName + " would open the Alipay app with: "
-                    + (args.Length > 0 ? args[0] : null) + " (the stand-in phone pays nothing)");
-                return null;
-            }
-            Debug.Log("[android] the stand-in phone has no method " + target.className + "." + methodName);
+            Debug.Log("[android] " + target.className + "." + methodName + "(" + string.Join(", ", args) + ") does nothing on the stand-in phone");
             return null;
         }
 

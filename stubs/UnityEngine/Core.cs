@@ -143,7 +143,8 @@ namespace UnityEngine
                 var m = Engine.FindMethod(c.GetType(), methodName, hasValue ? 1 : 0);
                 if (m == null) continue;
                 received = true;
-                Engine.Invoke(c, m, hasValue ? new[] { value } : new object[0]);
+                // As in Unity, a message to a coroutine method starts the coroutine.
+                if (Engine.Invoke(c, m, hasValue ? new[] { value } : new object[0]) is IEnumerator co) ((MonoBehaviour)c).StartCoroutine(co);
             }
             if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
@@ -311,6 +312,7 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public const float FrameTime = 1f / 60f;
         static DateTime lastFrame = DateTime.UtcNow;
+        static bool inFrame;
 
         /// <summary>Empties the scene and reads the settings again: a new run of the player.</summary>
         public static void Reset()
@@ -343,6 +345,7 @@ namespace UnityEngine
             Time.deltaTime = FrameTime;
             Time.time += FrameTime;
             Time.frameCount++;
+            inFrame = true;
             var behaviours = roots.ToArray().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToArray();
             foreach (var b in behaviours)
             {
@@ -354,6 +357,7 @@ namespace UnityEngine
                 if (b.started && !b.destroyed && b.isActiveAndEnabled) Call(b, "Update");
             foreach (var b in roots.ToArray().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).ToArray())
                 foreach (var co in b.coroutines.ToArray()) if (!co.done && Ready(co)) Advance(co);
+            inFrame = false;
             Input.EndFrame();
             FlushDestroys();
         }
@@ -408,6 +412,8 @@ namespace UnityEngine
         public static void Run(Action a)
         {
             try { a(); } catch (Exception e) { LogException(e); }
+            // A host call between frames (the start's click or message) stands for the frame it comes in: its destroys happen at that frame's end.
+            if (!inFrame) FlushDestroys();
         }
 
         internal static void Advance(Coroutine co)

@@ -14,7 +14,7 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
-    /// <summary>Sends every request to the setting UNITY_SERVER instead of the host the code names, keeping the path.</summary>
+    /// <summary>Sends every request to the setting UNITY_SERVER instead of the host the code names, keeping the path; the host named goes in a header.</summary>
     internal static class Http
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
@@ -33,10 +33,10 @@ namespace UnityEngine
             {
                 try
                 {
-                    var target = Redirect(url);
-                    var reply = form == null
-                        ? await client.GetAsync(target, cancel)
-                        : await client.PostAsync(target, new FormUrlEncodedContent(form.fields), cancel);
+                    var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, Redirect(url));
+                    if (form != null) request.Content = new FormUrlEncodedContent(form.fields);
+                    request.Headers.Add("X-Requested-Host", new Uri(url).Host);
+                    var reply = await client.SendAsync(request, cancel);
                     var body = await reply.Content.ReadAsStringAsync(cancel);
                     return ((int)reply.StatusCode, body, reply.IsSuccessStatusCode ? null : ((int)reply.StatusCode) + " " + reply.ReasonPhrase);
                 }

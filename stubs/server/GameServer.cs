@@ -10,13 +10,15 @@ namespace StandIn {
 [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 public sealed class EndpointAttribute(string fileName) : Attribute { public string FileName { get; } = fileName; }
 
-public sealed record Received(string Path, string FileName, Dictionary<string, string> Form);
+// Host: the host the client named (the stand-in engine sends it in X-Requested-Host).
+public sealed record Received(string Path, string FileName, Dictionary<string, string> Form, string Host = "");
 
 public sealed partial class GameServer {
 	readonly HttpListener listener = new();
 	readonly Dictionary<string, Func<Dictionary<string, string>, string>> routes = new(StringComparer.OrdinalIgnoreCase);
 	readonly object gate = new();
 	string nextBody;
+	int failCount;
 	double nextDelay;
 	GameServer() { }
 
@@ -61,7 +63,8 @@ public sealed partial class GameServer {
 	}
 
 	public Received[] Snapshot() { lock (Requests) return Requests.ToArray(); }
-	public void FailNext(string body = "") { lock (gate) nextBody = body; }
+	// The next `times` requests answer body instead of their handler.
+	public void FailNext(string body = "", int times = 1) { lock (gate) { nextBody = body; failCount = times; } }
 	public void Answer13Next() => FailNext("13");
 	public void DelayNext(double seconds) { lock (gate) nextDelay = seconds; }
 	public void Stop() { try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { } }
@@ -84,9 +87,9 @@ public sealed partial class GameServer {
 			var nv = System.Web.HttpUtility.ParseQueryString(q, Encoding.UTF8);
 			foreach (string k in nv) if (k != null) form[k] = nv[k];
 		}
-		lock (Requests) Requests.Add(new Received(path, file, form));
+		lock (Requests) Requests.Add(new Received(path, file, form, c.Request.Headers["X-Requested-Host"] ?? ""));
 		string over; double delay;
-		lock (gate) { over = nextBody; delay = nextDelay; nextBody = null; nextDelay = 0; }
+		lock (gate) { over = nextBody; delay = nextDelay; nextDelay = 0; if (--failCount <= 0) nextBody = null; }
 		if (delay > 0) Thread.Sleep(TimeSpan.FromSeconds(delay));
 		int status = 200;
 		string reply = over;

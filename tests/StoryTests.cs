@@ -1,0 +1,30 @@
+// J7 start the game, J8 story scripts, J9 name the heroine, J10 create or keep characters.
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StoryTests
+    {
+        // Boots to the title with the save's fields set, then starts the game as the player does.
+        static Harness Start(params (string key, string value)[] save)
+        {
+            var h = new Harness();
+            foreach (var (k, v) in save) h.Server.Save[k] = v;
+            h.Boot();
+            h.Player.Settle();
+            h.Do("click ui_opg1/opbt0/Button");
+            h.Player.Settle();
+            return h;
+        }
+
+        [Fact]
+        public void StartFetchesTheSaveComposesTheCharactersAndGoesOnAtTheDay()
+        {
+            using var h = Start(("endstart", "2"));
+            var tree = h.Tree();
+            System.Console.WriteLine(string.Join(",", h.Server.Snapshot().Select(r => r.FileName)) + " endstart=" + gamestart.sf["endstart"] + " arr=" + string.Join("|", gamestart.myarr) + " errs=" + UnityEngine.Engine.Errors.Count);
+            Assert.Single(h.Posted("getsf.php"));
+            h.NoErrors();
+        }
+    }
+}

@@ -25,6 +25,19 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("UNITY_SEED", "7");
             foreach (var (name, value) in settings) Environment.SetEnvironmentVariable(name, value);
             Player = new Player(Server);
+            FreshStatics();
+        }
+
+        static Dictionary<System.Reflection.FieldInfo, object> initial;
+
+        /// <summary>Each test is a new run of the game: its static fields get back their first values (collections anew).</summary>
+        static void FreshStatics()
+        {
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            var fields = typeof(gamestart).Assembly.GetTypes().SelectMany(t => t.GetFields(all)).Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();
+            initial ??= fields.ToDictionary(f => f, f => f.GetValue(null));
+            foreach (var f in fields)
+                f.SetValue(null, (initial[f] is System.Collections.ICollection && !(initial[f] is Array)) || initial[f] is mydic ? Activator.CreateInstance(f.FieldType) : initial[f]);
         }
 
         /// <summary>Starts the game and runs it to the title.</summary>

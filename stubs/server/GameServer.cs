@@ -35,8 +35,14 @@ public sealed partial class GameServer {
 		foreach (var part in Directory.GetFiles(dir, Path.GetFileNameWithoutExtension(rel) + ".*.json").Order())
 			foreach (var kv in JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(part))) t[kv.Key] = kv.Value;
 		// A value "file:scripts/x.ks" stands for that data file's text (the story scripts are kept as plain files).
-		foreach (var k in t.Keys.ToArray()) if (t[k].StartsWith("file:")) t[k] = ReadData(t[k][5..]);
+		foreach (var k in t.Keys.ToArray()) if (t[k].StartsWith("file:")) t[k] = ReadScript(t[k][5..]);
 		return t;
+	}
+
+	// A script file followed by its parts beside it ("scripts/main.rooms.ks" after "scripts/main.ks"), each job's labels in a file of its own.
+	public static string ReadScript(string rel) {
+		var dir = Path.GetDirectoryName(Path.Combine(DataDir, rel));
+		return string.Join("\n", Directory.GetFiles(dir, Path.GetFileNameWithoutExtension(rel) + ".*" + Path.GetExtension(rel)).Order().Prepend(Path.Combine(DataDir, rel)).Select(File.ReadAllText));
 	}
 	public static string Json(object o) => JsonConvert.SerializeObject(o);
 	static string Get(Dictionary<string, string> form, string key) => form.TryGetValue(key, out var v) ? v : "";

@@ -55,7 +55,8 @@ namespace Example
             Game.font2 = new Font { name = "font2" };
             root.AddComponent<mybuy>();
             Tools();
-            Settle();
+            // The opening alone takes about 4.4 s of game time, and cold first requests add their real time.
+            Settle(10f);
         }
 
         /// <summary>The tool scene: objects for the components the game scene does not hold.</summary>

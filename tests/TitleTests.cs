@@ -9,9 +9,6 @@ namespace Game.Tests
     {
         static string Md5(string s) => Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(s)));
 
-        // The opening takes about 4.4 s of game time and a cold first request adds real time, which can outlast the start's 5 s settle.
-        static Harness Title(Harness h = null) { h = (h ?? new Harness()).Boot(); h.Player.Settle(); return h; }
-
         static void Fill(Harness h, string view, params string[] values)
         {
             for (int i = 0; i < values.Length; i++) h.Do($"type {view}/bg/inputtext{i + 1}/InputField {values[i]}");
@@ -21,14 +18,14 @@ namespace Game.Tests
         [Fact]
         public void LanguageSwapsTheTitleAndIsKept()
         {
-            using var h = Title();
+            using var h = new Harness().Boot();
             h.Do("click ui_opg1/opbt4");
-            h.Player.Settle();
+            h.Player.Settle(); // the opening plays again, close to the command's 5 s
             var tree = h.Tree();
             Assert.Contains("语言：简体", tree);
             Assert.DoesNotContain("語言：繁體", tree);
             Assert.Equal("CHS/", h.Posted("getaf.php").Last().Form["la"]);
-            Title(h);
+            h.Boot();
             Assert.Contains("开始游戏", h.Tree());
             Assert.Equal("CHS/", h.Posted("getaf.php").Last().Form["la"]);
             h.NoErrors();
@@ -37,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void LoginSavesTheUserRefreshesTheBadgeAndChangesPassword()
         {
-            using var h = Title();
+            using var h = new Harness().Boot();
             h.Server.Rewards["CHZ"].Add(new() { ["title"] = "t", ["text"] = "x", ["sqlid"] = "9", ["type"] = "1", ["id_c"] = "item1" });
             h.Do("click ui_opg1/opbt1");
             Fill(h, "ui_login", "player@example.com", "123456");
@@ -66,7 +63,7 @@ namespace Game.Tests
         {
             using var h = new Harness();
             h.Server.Af["CHZ"]["ui_service"] = new string('條', 25);
-            Title(h);
+            h.Boot();
             h.Do("click ui_opg1/opbt1");
             h.Do("click ui_login/bt2");
             h.Do("click ui_signin/bg/bt3");
@@ -89,7 +86,7 @@ namespace Game.Tests
         [Fact]
         public void WebsiteOpensTheSiteAddress()
         {
-            using var h = Title();
+            using var h = new Harness().Boot();
             h.Do("click ui_opg1/opbt2");
             Assert.Contains("open http://www.game-studio.example/mm/", Engine.Logs);
             h.NoErrors();
@@ -98,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void ClaimingARewardPostsItFadesItsRowAndUpdatesTheBadge()
         {
-            using var h = Title();
+            using var h = new Harness().Boot();
             h.Do("click ui_opg1/opbt3");
             var tree = h.Tree();
             Assert.Contains("ui_itembt1 [button]", tree);
@@ -117,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void AccountChecksRefuseBadInput()
         {
-            using var h = Title();
+            using var h = new Harness().Boot();
             h.Do("click ui_opg1/opbt1");
             foreach (var (name, pw, alert) in new[] { ("", "123456", "請輸入帳號。"), ("player@example.com", "", "請輸入密碼。"), ("player", "123456", "帳號必須是電子郵件地址。"), ("player@example.com", "654321", "帳號或密碼錯誤。") })
             {

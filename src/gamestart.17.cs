@@ -585,9 +585,9 @@ public partial class gamestart : MonoBehaviour
 
     public void failbuy()
     {
-        // Hides the busy marker on the shop button for the item in tf["tempitem"]. This needs the
-        // shop to be open.
-        GameObject.Find("ui_shop").transform.Find("Image/scrollrect/content/ui_costbt" + tf["tempitem"] + "/Image").gameObject.SetActive(false);
+        // Hides the busy marker on the price row buycost lit (named by its costlist entry, kept in
+        // tf["tempitem"]). This needs the shop to be open.
+        GameObject.Find("ui_shop").transform.Find("Image/scrollrect/content/" + tf["tempitem"] + "/Image").gameObject.SetActive(false);
         showalert(af["ui_failbuy"], string.Empty, false, false);
         diswaiticon();
     }

@@ -297,8 +297,9 @@ public partial class gamestart:MonoBehaviour{
                 Dictionary<string, string> p = new Dictionary<string, string>();
                 string comname = string.Empty;
                 // Splits on runs of spaces or "=" that are followed by an even number of double
-                // quotes, so separators inside quoted values do not split.
-                string mytalk = "[ =]+(?=([^\"]*\"[^\"]*\")*[^\"]*$)";
+                // quotes, so separators inside quoted values do not split. The quote group always
+                // takes part (empty when there are no quotes), so Split returns it after every token.
+                string mytalk = "[ =]+(?=((?:[^\"]*\"[^\"]*\")*)[^\"]*$)";
                 string[] arg0 = Regex.Split(str, mytalk, RegexOptions.IgnoreCase);
                 string sa = string.Empty;
                 for (int i = 0; i < arg0.Length; i++)

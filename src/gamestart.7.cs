@@ -208,6 +208,7 @@ public partial class gamestart : MonoBehaviour
 		
 		// Reset here so checkname and the character builders do not see a leftover true.
 		creatdone = false;
+		StartCoroutine(checkname());
 		StartCoroutine(FadeIn(nameedit, 1));
 	}
 	

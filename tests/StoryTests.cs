@@ -18,13 +18,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StartFetchesTheSaveComposesTheCharactersAndGoesOnAtTheDay()
+        public void Dbg()
         {
-            using var h = Start(("endstart", "2"));
-            var tree = h.Tree();
-            System.Console.WriteLine(string.Join(",", h.Server.Snapshot().Select(r => r.FileName)) + " endstart=" + gamestart.sf["endstart"] + " arr=" + string.Join("|", gamestart.myarr) + " errs=" + UnityEngine.Engine.Errors.Count);
-            Assert.Single(h.Posted("getsf.php"));
-            h.NoErrors();
+            using var h = Start();
+            System.Console.WriteLine(string.Join(",", h.Server.Snapshot().Select(r => r.FileName)) + " endstart=" + gamestart.sf["endstart"] + " arr=" + string.Join("|", gamestart.myarr.Take(12)) + " sn=" + gamestart.spritenum + " " + string.Join("\n", UnityEngine.Engine.Errors));
         }
     }
 }

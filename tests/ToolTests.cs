@@ -47,6 +47,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TestEventPostsComposesTheTestCharacterAndRunsItsScript()
+        {
+            using var h = new Harness().Boot();
+            h.Do("send testevent0");
+            Assert.Contains("\"chara\":\"2\"", Assert.Single(h.Posted("testevent.php")).Form["data"]);
+            Assert.Equal(("2", "婉兒"), (gamestart.sf["cha0_chara"], gamestart.sf["heroine_name"]));
+            var tree = h.Tree();
+            Assert.Contains("這是測試事件", tree);
+            Assert.Contains("\"" + gamestart.sf["cha0_name"] + "\"", tree);
+            h.NoErrors();
+        }
+
+        [Fact]
         public void RannumPrintsNewNumbersOfItsFormNoneAlreadyKnown()
         {
             using var h = new Harness().Boot();

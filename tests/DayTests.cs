@@ -1,0 +1,163 @@
+// J26 day flow, J27 choose an activity, J30 trophies; the order of checkdayend, subtime/adtime wrapping, the summary's colours.
+using Example;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DayTests
+    {
+        // Starts the game with the save (and the texts) changed by set and plays from the title to the main screen.
+        static Harness Main(Action<Dictionary<string, string>> set = null, Action<Dictionary<string, string>> texts = null)
+        {
+            var h = new Harness();
+            h.Server.Save["endstart"] = "2";
+            set?.Invoke(h.Server.Save);
+            texts?.Invoke(h.Server.Af["CHZ"]);
+            h.Boot();
+            h.Do("click ui_opg1/opbt0/Button");
+            Assert.NotNull(Player.Find("ui_main"));
+            return h;
+        }
+
+        static Text Text(string path) => Player.Find(path).GetComponent<Text>();
+        static string Data(Harness h, string file, int i = 0) => h.Posted(file)[i].Form["data"];
+        // Rests on the main screen (side Button1) and taps through the rest text: showrest3 posts the slot.
+        static void Rest(Harness h)
+        {
+            h.Do("click ui_sys/Button1");
+            h.Do("click screentouch");
+        }
+
+        // An event that shows its name (two characters at least: readks drops a one-character text) and goes on with the day.
+        static string Ev(string name) => "[showtalk]" + name + "[p][distalk][endevent func=checkdayend]";
+
+        // Taps through the events and the summary, noting what showed and the clock the client had then.
+        static string Run(Harness h)
+        {
+            var seen = new List<string>();
+            for (int i = 0; i < 12 && (Player.Find("ui_talk") != null || Player.Find("ui_smr") != null); i++)
+            {
+                seen.Add((Player.Find("ui_smr") != null ? "smr" : Text("ui_talk/image/Text0").text) + "@" + gamestart.sf["time"]);
+                h.Do("click screentouch");
+            }
+            return string.Join(",", seen);
+        }
+
+        [Fact]
+        public void RestPostsTheSlotAndTheSummaryShowsEachChangeThenTheMainScreen()
+        {
+            using var h = Main();
+            Rest(h);
+            var sent = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data(h, "addtime.php"));
+            Assert.Equal("0", sent["tempnum"]);
+            Assert.Equal("林子衡在書院讀書", Text("ui_smr/Image0/Text0").text);
+            Assert.Equal("知識 15 => 17", Text("ui_smr/Image0/Text1").text);
+            Assert.Equal("疲勞 0 => 1", Text("ui_smr/Image2/Text2").text);
+            Assert.Equal("", Text("ui_smr/Image1/Text3").text);
+            Assert.Equal("day_showsmr", Data(h, "upsf.php"));
+            h.Do("click screentouch");
+            Assert.Null(Player.Find("ui_smr"));
+            Assert.NotNull(Player.Find("ui_main"));
+            Assert.Equal("2", gamestart.sf["time"]);
+            Assert.Equal("17", h.Server.Save["cha3_knowledge"]);
+            h.NoErrors();
+        }
+
+        [Fact]
+        public void ActivityChosenInTheSendingEventPostsTheCharacterAndNumber()
+        {
+            using var h = Main();
+            h.Do("click ui_main/ui_mainbt2");
+            h.Do("click ui_blankbt/ui_listbt0");
+            // A room action: the top bar goes and the slot is posted.
+            h.Do("send distop");
+            h.Do("send addtime");
+            Assert.Equal("蘇景行問：「接下來我該去做什麼？」", Text("ui_talk/image/Text0").text);
+            h.Do("click screentouch");
+            h.Do("click ui_select/Button0");
+            Assert.Equal("{\"tempnum\":2,\"act\":\"1\"}", Data(h, "changeact.php"));
+            Assert.Equal("蘇景行收拾好東西出門了。@1,smr@2", Run(h));
+            Assert.Equal("打工", Text("ui_mainbt2/Image/Text1").text);
+            Assert.Equal("", h.Server.Save["event_send"]);
+            h.NoErrors();
+        }
+
+        [Fact]
+        public void UnownedTrophyPostsAndItsBannerSlidesInStaysAndSlidesOutAnOwnedOnePostsNothing()
+        {
+            using var h = Main(s => { s["tro1"] = "2"; s["tro7"] = ""; }, af => af["tro7"] = "");
+            Assert.Empty(h.Posted("gettro.php"));
+            h.Player.Send("gettro", "2");
+            h.Player.Wait(1);
+            var tro = Player.Find("ui_tro");
+            Assert.Equal("獲得成就：初來乍到", tro.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Equal(-85f, tro.GetComponent<RectTransform>().anchoredPosition.y);
+            h.Player.Wait(2.5f);
+            Assert.NotNull(Player.Find("ui_tro"));
+            h.Player.Wait(1);
+            Assert.Null(Player.Find("ui_tro"));
+            h.Do("send gettro 2");
+            h.Do("send gettro 7");
+            Assert.Equal(new[] { "{\"b\":2,\"la\":\"CHZ/\"}", "{\"b\":7,\"la\":\"CHZ/\"}" }, h.Posted("gettro.php").Select(r => r.Form["data"]));
+            Assert.Null(Player.Find("ui_tro"));
+            Assert.Equal("1", h.Server.Save["tro7"]);
+            h.NoErrors();
+        }
+
+        [Fact]
+        public void CheckDayEndRunsTheWaitingEventsInItsOrderSteppingTimeBackOnce()
+        {
+            using (var h = Main(s =>
+            {
+                s["cha3_dayevent2"] = Ev("d2"); s["dayevent"] = Ev("day"); s["dayeventp"] = Ev("dp");
+                s["cha2_dayevent0"] = Ev("d0"); s["cha1_dayevent1"] = Ev("d1");
+                s["event_send"] = "[showtalk]send[endevent func=changeact7 pass=true][p][distalk][endevent func=checkdayend]";
+            }))
+            {
+                Rest(h);
+                Assert.Equal("d0@1,d1@1,send@1,dp@1,smr@2,day@2,d2@2", Run(h));
+                Assert.Equal(new[] { "cha2_dayevent0", "cha1_dayevent1", "dayeventp", "dayevent", "cha3_dayevent2" }, h.Posted("desf.php").Select(r => r.Form["data"]));
+                Assert.Equal("{\"tempnum\":1,\"act\":\"7\"}", Data(h, "changeact.php"));
+                Assert.NotNull(Player.Find("ui_main"));
+                h.NoErrors();
+            }
+            using (var h = Main(s => { s["event_end"] = "[showtalk]end[p][distalk][s]"; s["dayevent"] = Ev("day"); s["cha1_dayevent2"] = Ev("d2"); }))
+            {
+                Rest(h);
+                Assert.Equal("smr@2,end@2", Run(h));
+                Assert.Empty(h.Posted("desf.php"));
+                h.NoErrors();
+            }
+        }
+
+        [Fact]
+        public void SteppingBackFromMorningWrapsToNightAndForwardWrapsToMorning()
+        {
+            using var h = Main(s => { s["time"] = "3"; s["cha1_dayevent0"] = Ev("d0"); });
+            Rest(h);
+            Assert.Equal("1", h.Server.Save["time"]);
+            Assert.Equal("d0@3,smr@1", Run(h));
+            Assert.Equal("二日", Text("ui_top/bg/Text3").text);
+            h.NoErrors();
+        }
+
+        [Fact]
+        public void SummaryShowsTirednessUpAndOtherStatsDownInRed()
+        {
+            using var h = Main(s => { s["cha1_act"] = "4"; s["cha1_money"] = "50"; s["cha1_tired"] = "5"; s["cha2_act"] = "1"; });
+            Rest(h);
+            Color32 red = new(255, 189, 189, 255), yellow = new(251, 255, 184, 255);
+            var cases = new[] { ("Image0/Text1", "交際 12 => 15", yellow), ("Image0/Text2", "零用錢 50 => 30", red), ("Image0/Text3", "疲勞 5 => 3", yellow),
+                ("Image1/Text1", "零用錢 0 => 30", yellow), ("Image1/Text3", "疲勞 0 => 3", red) };
+            foreach (var (path, text, colour) in cases)
+            {
+                Assert.Equal(text, Text("ui_smr/" + path).text);
+                Assert.Equal(colour, (Color32)Text("ui_smr/" + path).color);
+            }
+            h.NoErrors();
+        }
+    }
+}

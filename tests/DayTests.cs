@@ -86,6 +86,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterTheDayARoomStillEnteredGoesOnAtItsLabelThePoetsByPoetend1()
+        {
+            static string Room(string name) => "[showtalk]" + name + "[p][distalk][s]";
+            foreach (var (n, poetend1, label) in new[] { ("1", "", "in-room"), ("4", "", "poet-room"), ("4", "2", "poet-end") })
+            {
+                using var h = Main(s =>
+                {
+                    s["poetend1"] = poetend1; s["cha1_sendday"] = "3/1"; s["inroom"] = "1";
+                    s["event"] = "*day\n[endevent func=showmain]\n*intoroom\n" + Room("in-room") + "\n*intoroom_poet\n" + Room("poet-room") + "\n*intoroom_poet1\n" + Room("poet-end");
+                });
+                // Inside room n, as intoroom leaves the save and tempnum.
+                gamestart.tf["tempnum"] = n;
+                Rest(h);
+                Assert.Equal("smr@2," + label + "@2", Run(h));
+                h.NoErrors();
+            }
+        }
+
+        [Fact]
         public void UnownedTrophyPostsAndItsBannerSlidesInStaysAndSlidesOutAnOwnedOnePostsNothing()
         {
             using var h = Main(s => { s["tro1"] = "2"; s["tro7"] = ""; }, af => af["tro7"] = "");

@@ -195,7 +195,6 @@ namespace Game.Tests
             h.Do("click ui_item/backbt");
             h.Do("click ui_sys/Button3");
             h.Do("click ui_info/bt2");
-            h.Do("click ui_infobtb1");
             h.Do("click ui_infobt52/Button");
             Assert.NotNull(Player.Find("ui_chainfo/Canvas/button/Image").GetComponent<Image>().sprite);
             h.NoErrors();
@@ -213,7 +212,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "進入房間", "資料" }, Player.Find("ui_blankbt").GetComponentsInChildren<Text>().Select(t => t.text));
             h.Do("click ui_blankbt/ui_listbt1");
             Assert.Null(Player.Find("ui_blankbt"));
-            foreach (var (row, text) in new[] { ("1", "林子衡"), ("2", "本地"), ("9", "喜歡"), ("10", "普通"), ("11", "不喜歡"), ("12", "很好"), ("14", "江南揚州") })
+            foreach (var (row, text) in new[] { ("1", "林子衡"), ("2", "本地"), ("9", "喜歡"), ("10", "普通"), ("11", "不喜歡"), ("12", "很好"), ("14", "江南杭州") })
                 Assert.Equal(text, Text("ui_fginfo/Text" + row + "/Text"));
             h.Do("click ui_fginfo/Button");
             Assert.Equal(9, Player.Find("ui_relist/Image/scrollrect/content").transform.childCount);
@@ -238,8 +237,8 @@ namespace Game.Tests
             var cases = new (string height, string fame, string exp1, string commu, string exp2, string feel, string shown, float bar1, float bar2, string mood)[]
             {
                 ("-2.7", "150", "163", "50", "33", "5", "5尺3(160cm)", 0.5f, 0.5f, "很好"),
-                ("-2", "999", "0", "1", "3", "16", "5尺8(174cm)", 1f, 0.5f, "普通"),
-                ("-1.2", "0", "3", "-1", "6", "41", "6尺3(190cm)", 0.5f, 1f, "很差"),
+                ("-2", "999", "0", "1", "5", "16", "5尺8(174cm)", 1f, 0.5f, "普通"),
+                ("-1.69", "0", "5", "-1", "10", "41", "6尺(180cm)", 0.5f, 1f, "很差"),
             };
             foreach (var c in cases)
             {
@@ -255,7 +254,7 @@ namespace Game.Tests
                 Assert.Equal(c.bar2, Player.Find("ui_fginfo/Text5/Image/Image").GetComponent<Image>().fillAmount, 3);
                 Assert.Equal(0.25f, Player.Find("ui_fginfo/Text6/Image/Image").GetComponent<Image>().fillAmount, 3);
                 Assert.Equal(c.mood, Text("ui_fginfo/Text12/Text"));
-                Assert.Equal(c.fame == "999" ? Color.white : new Color(1, 1, 1, 1), Player.Find("ui_fginfo/Text4/Text").GetComponent<Text>().color);
+                Assert.Equal(c.fame == "999", Player.Find("ui_fginfo/Text4/Text").GetComponent<Outline>().effectColor == new Color32(96, 77, 77, 255));
                 h.Do("click ui_fginfo");
                 h.Do("click ui_main/ui_mainbt4");
                 h.Do("click ui_blankbt/ui_listbt1");

@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        // Plays from the title to the main screen with the server changed by set, then opens the poet's shop.
+        // Plays from the title with the server changed by set into the poet's room, and opens its shop.
         static Harness Shop(Action<StandIn.GameServer> set = null, string platform = null)
         {
             var h = platform == null ? new Harness() : new Harness(("UNITY_PLATFORM", platform));
@@ -19,8 +19,9 @@ namespace Game.Tests
             // On the Android setting the signature check stops the start; go on as if it had let it through.
             if (platform == "Android") h.Do("send afset");
             h.Do("click ui_opg1/opbt0/Button");
-            Assert.NotNull(Player.Find("ui_main"));
-            h.Do("send gopoetshop1");
+            h.Do("click ui_main/ui_mainbt4");
+            h.Do("click ui_blankbt/ui_listbt0");
+            h.Do("click ui_sys/Button1");
             Assert.NotNull(Player.Find("ui_shop"));
             return h;
         }
@@ -182,7 +183,7 @@ namespace Game.Tests
             h.Do("click ui_shop/backbt");
             Assert.Null(Player.Find("ui_shop"));
             Assert.Null(Player.Find("ui_shopsys"));
-            Assert.NotNull(Player.Find("ui_sys"));
+            Assert.Equal(Af(h, "ui_sysbt11"), Text("ui_sys/Button1/Text"));
             h.NoErrors();
         }
 

@@ -55,7 +55,10 @@ namespace Game.Tests
             Assert.Equal(("2", "婉兒"), (gamestart.sf["cha0_chara"], gamestart.sf["heroine_name"]));
             var tree = h.Tree();
             Assert.Contains("這是測試事件", tree);
-            Assert.Contains("\"" + gamestart.sf["cha0_name"] + "\"", tree);
+            Assert.Contains("name\n      Text0 \"" + gamestart.sf["cha0_name"] + "\"", tree);
+            Assert.Contains("fg_c", tree);
+            h.Do("click ui_talk/sc/screentouch");
+            Assert.DoesNotContain("fg_c", h.Tree());
             h.NoErrors();
         }
 

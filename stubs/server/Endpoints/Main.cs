@@ -53,6 +53,6 @@ public sealed partial class GameServer {
 	string IntoRoom(Dictionary<string, string> form) => Change(RoomEntry(Get(form, "data")));
 
 	// Entering character n's room: the player is in it, and event1 is the room's event (readevent1 runs it).
-	Dictionary<string, string> RoomEntry(string n) => new() { ["inroom"] = "1", ["tempnum"] = n, ["event1"] = "[endevent func=intoroom3]" };
+	Dictionary<string, string> RoomEntry(string n) => new() { ["inroom"] = "1", ["tempnum"] = n, ["event1"] = RoomEvent(n) };
 }
 }

@@ -10,10 +10,10 @@ public sealed partial class GameServer {
 	static Dictionary<string, string> Data(Dictionary<string, string> form) => JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data"));
 
 	[Endpoint("gotalk.php")]
-	string GoTalk(Dictionary<string, string> form) => Json(new Dictionary<string, string> { ["event1"] = ReadScript("scripts/talk.ks") });
+	string GoTalk(Dictionary<string, string> form) => Change(new() { ["event1"] = ReadScript("scripts/talk.ks") });
 
 	[Endpoint("gopoettalk.php")]
-	string GoPoetTalk(Dictionary<string, string> form) => Json(new Dictionary<string, string> { ["event1"] = ReadScript("scripts/poettalk.ks") });
+	string GoPoetTalk(Dictionary<string, string> form) => Change(new() { ["event1"] = ReadScript("scripts/poettalk.ks") });
 
 	// gosendmoney2 posts {"tempmoney":m,"tempnum":n}: m leaves the player's money for the child's, once a day.
 	[Endpoint("sendmoney.php")]
@@ -21,7 +21,7 @@ public sealed partial class GameServer {
 		var d = Data(form);
 		double m = double.Parse(d["tempmoney"]);
 		string cha = "cha" + d["tempnum"];
-		if (m <= 0 || Val("money") < m) return Json(new Dictionary<string, string> { ["event1"] = "[endevent func=intoroom3]" });
+		if (Val("money") < m) return Change(new() { ["event1"] = "[endevent func=intoroom3]" });
 		return Change(new() { ["money"] = F(Val("money") - m), [cha + "_money"] = F(Val(cha + "_money") + m), [cha + "_daymoney"] = "1", ["event1"] = ReadScript("scripts/sendmoney.ks") });
 	}
 
@@ -30,7 +30,7 @@ public sealed partial class GameServer {
 	string SendBook(Dictionary<string, string> form) {
 		var d = Data(form);
 		string cha = "cha" + d["tempnum"], book = "item2_" + d["tempbook"];
-		if (Save.GetValueOrDefault(book) != "1") return Json(new Dictionary<string, string> { ["event1"] = "[endevent func=intoroom3]" });
+		if (Save.GetValueOrDefault(book) != "1") return Change(new() { ["event1"] = "[endevent func=intoroom3]" });
 		return Change(new() { [book] = "0", [cha + "_book" + d["tempbook"]] = "1", [cha + "_daybook"] = "1", ["event1"] = ReadScript("scripts/sendbook.ks") });
 	}
 

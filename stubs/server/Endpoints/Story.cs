@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace StandIn {
 
 public sealed partial class GameServer {
-	static readonly string[] Surnames = { "林", "蘇", "白", "陳", "沈" }, Given = { "子衡", "景行", "雲", "少游", "逸之", "明遠" }, Jobs = { "書生", "琴師", "畫師" };
+	static readonly string[] Surnames = { "陳", "沈", "周", "韓", "葉" }, Given = { "少游", "逸之", "明遠", "子瞻", "文若", "安道" }, Jobs = { "書生", "琴師", "畫師" };
 	int made;
 
 	// A new character in slot n: every field creatcha, getcha and calsf read, varied by seed.
@@ -29,7 +29,7 @@ public sealed partial class GameServer {
 	[Endpoint("creatcha.php")]
 	string CreatCha(Dictionary<string, string> form) {
 		var d = JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data"));
-		var t = new Dictionary<string, string> { ["heroine_name"] = d["heroine_name"], ["endstart"] = "2", ["usekeep"] = "0", ["tempnum"] = "1" };
+		var t = new Dictionary<string, string> { ["heroine_name"] = d["heroine_name"], ["endstart"] = "2", ["usekeep"] = "0" };
 		for (int n = int.TryParse(Save.GetValueOrDefault("usekeep"), out var k) ? k + 1 : 1; n <= 3; n++)
 			foreach (var kv in Character(n, made++ * 3 + n)) t[kv.Key] = kv.Value;
 		return Change(t);

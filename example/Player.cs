@@ -63,6 +63,8 @@ namespace Example
         void Tools()
         {
             var swapper = new GameObject("faceswapper");
+            // Away from the game's view, as its own scene would be: a touch on a room's figure must not land on the tool's box.
+            swapper.transform.localPosition = new Vector3(100, 0, 0);
             var figure = Resources.Load("fg/fg_myy", typeof(GameObject));
             if (figure != null)
             {

@@ -79,7 +79,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BagShowsKeptBooksAndItemsUsesAnItemAndRestarts()
+        public void BagShowsKeptBooksAndItemsUsesAnItemGoesBackAndRestarts()
         {
             using var h = Main(s => { s.Remove("item1_4"); s["cha1_height"] = "-2"; });
             h.Do("click ui_sys/Button2");
@@ -100,23 +100,17 @@ namespace Game.Tests
             Assert.Contains("（X1）", Text("ui_choosefg/Image/Text"));
             h.Do("click ui_choosefg/Image/Button");
             Assert.Equal("X 1", Text("ui_itembt4/Text3"));
+            h.Do("click ui_item/backbt");
+            Assert.Null(Player.Find("ui_item"));
+            Assert.NotNull(Player.Find("ui_main/ui_mainbt1"));
+            h.Do("click ui_sys/Button2");
+            h.Do("click ui_item/bt3");
             h.Do("click ui_itembt12");
             h.Do("click ui_yesorno/bg/Button1");
             Assert.Single(h.Posted("restart.php"));
             Assert.Equal("3", h.Server.Save["endstart"]);
             Assert.NotNull(Player.Find("ui_recokeep"));
             Assert.Null(Player.Find("ui_item"));
-            h.NoErrors();
-        }
-
-        [Fact]
-        public void BagBackReturnsToTheMainScreen()
-        {
-            using var h = Main();
-            h.Do("click ui_sys/Button2");
-            h.Do("click ui_item/backbt");
-            Assert.Null(Player.Find("ui_item"));
-            Assert.NotNull(Player.Find("ui_main/ui_mainbt1"));
             h.NoErrors();
         }
 
@@ -225,12 +219,14 @@ namespace Game.Tests
             h.Do("click ui_blankbt/ui_listbt1");
             Assert.Equal("旅人", Text("ui_fginfo/Text2/Text"));
             Assert.Equal("低落", Text("ui_fginfo/Text12/Text"));
+            h.Do("click ui_fginfo");
+            h.Do("click ui_main/ui_mainbt1");
             h.Do("click ui_blankbt/ui_listbt0");
             Assert.Equal("1", h.Posted("intoroom.php").Single().Form["data"]);
             h.NoErrors();
         }
 
-        // reexp sets the level bars, reheight the height, rechanum the numerals, and the mood bands; the poet after its ending.
+        // reexp sets the level bars (999 caps them), reheight the height, feel the mood band; the poet after its ending.
         [Fact]
         public void ProfileBarsHeightAndMoodFollowTheirRules()
         {

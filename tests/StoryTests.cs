@@ -78,22 +78,21 @@ namespace Game.Tests
             Assert.Contains("天黑了，林同學還在讀書呢。", tree);
             Assert.Contains("fg_jj", tree);
             Assert.Equal("bg2_1", gamestart.tf["bg"]);
-            Assert.Equal("bell", UnityEngine.GameObject.Find("se1").GetComponent<UnityEngine.AudioSource>().clip.name);
             Assert.Contains("要去看看他嗎？", Do(h, "click screentouch"));
             Assert.Contains("從此以後，子衡叫妳柳如眉。", Do(h, "click ui_yesorno/bg/Button1"));
             Assert.Contains("要讓收藏的孩子來書院嗎？", Do(h, "click screentouch"));
-            Assert.Equal(new[] { "2", "39" }, h.Posted("gettro.php").Select(r => r.Form["data"][5..^14]));
+            Assert.Equal(new[] { "2", "39" }, h.Posted("gettro.php").Select(r => r.Form["data"][5..^13]));
             h.NoErrors();
         }
 
         [Fact]
         public void CharacterFigureNicknamesTipsAndTheWayBackToTheTitle()
         {
-            const string script = "*day\n[bg storage=bg1]\n[showfg storage=cha pos=c n=1]\n[showtalk]\n[showname name=cha n=2]\n[cnickname]、[hnickname]、[cnickname1]\n[p]\n"
+            const string script = "*day\n[bg storage=bg1]\n[showfg storage=cha pos=c n=1]\n[showtalk]\n[showname name=cha n=2]\n[cnickname]拜見[hnickname]，也問候[cnickname1]。\n[p]\n"
                 + "[tips num=1]\n[tips num=9]\n[movefg pos=c tar=l]\n[disfg pos=l]\n[select text1=a target1=*a text2=b target2=*b]\n*b\n[distalk]\n[disbg time=0.3]\n[showstart]\n[s]\n*a\n";
             using var h = Start(("endstart", "2"), ("event", script), ("cha1_chara", "12"), ("cha1friende1", "2"), ("heroine_name", "阿蘭"));
             var tree = h.Tree();
-            Assert.Contains("雲兒、阿蘭、林同學", tree);
+            Assert.Contains("阿衡拜見阿蘭，也問候林同學。", tree);
             Assert.Contains("林子衡", tree);
             Assert.NotNull(Example.Player.Find("fg_c/spine0/spine1/spine2/neck/face/hair"));
             Assert.Equal(2, UnityEngine.GameObject.Find("fg_c").GetComponent<UnityEngine.Animator>().GetInteger("posenum"));

@@ -26,10 +26,12 @@ public sealed partial class GameServer {
 	string AddTime(Dictionary<string, string> form) {
 		foreach (var kv in JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data")) ?? new()) Save[kv.Key] = kv.Value;
 		int time = (int)Val("time") + 1, day = (int)Val("day"), mon = (int)Val("mon"), n0 = (int)Val("tempnum"), oldDay = day;
+		var today = mon + "/" + day;
 		bool newDay = time > 3, newMon = newDay && day >= MonthDays;
 		if (newDay) { time = 1; day = newMon ? 1 : day + 1; if (newMon) mon = mon % 12 + 1; }
 		var t = new Dictionary<string, string> { ["time"] = time.ToString(), ["day"] = day.ToString(), ["mon"] = mon.ToString(), ["day_showsmr"] = "1",
 			["inroom"] = n0 is >= 1 and <= 4 && Save.GetValueOrDefault("inroom") == "1" ? "1" : "0" };
+		foreach (var kv in GameResult(La(form))) t[kv.Key] = Save[kv.Key] = kv.Value;
 		bool charEvent = false;
 		for (int n = 1; n <= 3; n++) {
 			var c = "cha" + n;
@@ -52,8 +54,8 @@ public sealed partial class GameServer {
 		}
 		// Once a day the character whose room the player spent the slot in asks where to go next (changeact answers it).
 		var cn = "cha" + n0;
-		if (t["inroom"] == "1" && n0 <= 3 && !charEvent && !Outing(Save.GetValueOrDefault(cn + "_act", "")) && Save.GetValueOrDefault(cn + "_sendday") != mon + "/" + oldDay) {
-			t[cn + "_sendday"] = mon + "/" + oldDay;
+		if (t["inroom"] == "1" && n0 <= 3 && !charEvent && !Outing(Save.GetValueOrDefault(cn + "_act", "")) && Save.GetValueOrDefault(cn + "_sendday") != today) {
+			t[cn + "_sendday"] = today;
 			t["event_send"] = DayEvent("send");
 		}
 		if (newDay && oldDay % 7 == 0) t["dayeventp"] = DayEvent("poet");

@@ -31,7 +31,7 @@ public sealed partial class GameServer {
 		var d = JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data"));
 		var t = new Dictionary<string, string> { ["heroine_name"] = d["heroine_name"], ["endstart"] = "2", ["usekeep"] = "0" };
 		for (int n = int.TryParse(Save.GetValueOrDefault("usekeep"), out var k) ? k + 1 : 1; n <= 3; n++)
-			foreach (var kv in Character(n, made++ * 3 + n)) t[kv.Key] = kv.Value;
+			foreach (var kv in Character(n, ++made)) t[kv.Key] = kv.Value;
 		return Change(t);
 	}
 

@@ -72,9 +72,8 @@ namespace Game.Tests
             using var h = Main();
             h.Do("click ui_main/ui_mainbt2");
             h.Do("click ui_blankbt/ui_listbt0");
-            // A room action: the top bar goes and the slot is posted.
-            h.Do("send distop");
-            h.Do("send addtime");
+            // A game played in the room ends as disgameover0 does: the screen is cleared and the slot posted.
+            h.Do("send disgameover0");
             Assert.Equal("蘇景行問：「接下來我該去做什麼？」", Text("ui_talk/image/Text0").text);
             h.Do("click screentouch");
             h.Do("click ui_select/Button0");

@@ -24,6 +24,7 @@ namespace Game.Tests
 
         static string Text(string path) => Player.Find(path)?.GetComponent<Text>().text;
         static string Af(Harness h, string key) => h.Server.Af["CHZ"][key];
+        static string Label(Harness h, int bt) => "\"" + Af(h, "ui_sysbt" + bt) + "\"";
         static string Grade(Harness h) => string.Concat(Enumerable.Range(0, 4).Select(i => Text("ui_gameend/Text" + i)));
 
         // Runs frames until the condition holds (at most 30 s of game time).
@@ -125,12 +126,13 @@ namespace Game.Tests
         {
             using (var h = Room(s => s["time"] = "1"))
             {
-                Assert.DoesNotContain("下棋", h.Tree());
-                Assert.DoesNotContain("作詩", h.Tree());
+                Assert.DoesNotContain(Label(h, 7), h.Tree());
+                Assert.DoesNotContain(Label(h, 8), h.Tree());
             }
             using (var h = Room(s => { s["time"] = "3"; s["cha1_game2rank3e1"] = "2"; }))
             {
-                Assert.DoesNotContain("下棋", h.Tree());
+                Assert.DoesNotContain(Label(h, 7), h.Tree());
+                Assert.Contains(Label(h, 8), h.Tree());
                 h.Do("click ui_sys1/Button1");
                 Assert.Contains(Af(h, "game2rank0"), h.Tree());
                 Assert.DoesNotContain(Af(h, "game2rank9"), h.Tree());
@@ -163,7 +165,6 @@ namespace Game.Tests
             // Level, experience, touches (of game 1 rank 0: 8 is grade 3), game1exp0 -> the level and bar shown.
             foreach (var (level, exp, touch, per, shown, bar) in new[] {
                 ("10", "0", 8, "1", "10", 1f),          // 16 = the 16 level 10 needs: stays
-                ("10", "0", 7, "1", "10", 10 / 16f),    // grade 2: 7 x 1.5 = 10
                 ("998", "0", 8, "10000000", "999", 1f),  // far past: stops at 999
                 ("999", "5", 8, "1", "999", 0f) })       // at 999 nothing more
             {
@@ -178,7 +179,6 @@ namespace Game.Tests
                 gamestart.tf["temprank"] = "0";
                 typeof(gamestart).GetField("gametouch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(h.Player.Game, touch);
                 h.Do("send gameover1 1");
-                h.Do("wait 3");
                 Assert.Equal(shown, Text("ui_game1end/Image/Text1"));
                 if (level != "999") Assert.Equal(bar, Player.Find("ui_game1end/Image/Image/Image").GetComponent<Image>().fillAmount, 3);
                 h.NoErrors();

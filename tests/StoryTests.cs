@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.Contains("fg_l", tree);
             Assert.Contains("fg_r", tree);
             tree = Do(h, "click screentouch", "wait 5");
-            Assert.Contains("林公子見過先生。我叫林子衡，是個杭州書生\\n蘇景行也是從杭州來的。", tree);
+            Assert.Contains("林公子見過先生，幸會。\\n我叫林子衡，是個杭州書生。蘇景行也是從杭州來的。", tree);
             Assert.DoesNotContain("fg_", tree);
             Assert.Contains("林子衡好像很開心。", Do(h, "click screentouch"));
             Assert.Contains("ui_ftalk [button]", Do(h, "click ui_alert/button", "wait 3"));

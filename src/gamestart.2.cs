@@ -185,7 +185,7 @@ public partial class gamestart:MonoBehaviour{
                     lastnum=i+1;
                 }
             }else if ((s=="[")&&(!issha)&&(!isshb)&&(!iscp)&&(!isch)){
-                if(lastnum>=i-1){
+                if(lastnum>=i){
                     lastnum=i;
                 }else{
                     tmp[num]=str.Substring(lastnum,i-lastnum);

@@ -41,7 +41,9 @@ namespace Game.Tests
             Assert.True(h.Player.Click("ui_game1/Button0"));
         }
 
-        static int Gametouch(Harness h) => (int)typeof(gamestart).GetField("gametouch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(h.Player.Game);
+        const System.Reflection.BindingFlags Own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        static readonly System.Reflection.FieldInfo Touches = typeof(gamestart).GetField("gametouch", Own);
+        static int Gametouch(Harness h) => (int)Touches.GetValue(h.Player.Game);
 
         [Fact]
         public void Game1ChargesTheRankTeachesOnceScoresRedRowsAndCountsExperienceUp()
@@ -158,7 +160,7 @@ namespace Game.Tests
         {
             using (var h = new Harness().Boot())
             {
-                var regamec = typeof(gamestart).GetMethod("regamec", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                var regamec = typeof(gamestart).GetMethod("regamec", Own);
                 int Grade(int num) => (int)regamec.Invoke(h.Player.Game, new object[] { num, 30 });
                 Assert.Equal(new[] { 0, 0, 1, 1, 2, 2, 3, 3 }, new[] { -4, 9, 10, 19, 20, 29, 30, 45 }.Select(Grade));
             }
@@ -177,10 +179,10 @@ namespace Game.Tests
                 h.Do("click ui_opg1/opbt0/Button");
                 gamestart.tf["tempnum"] = "1";
                 gamestart.tf["temprank"] = "0";
-                typeof(gamestart).GetField("gametouch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(h.Player.Game, touch);
+                Touches.SetValue(h.Player.Game, touch);
                 h.Do("send gameover1 1");
                 Assert.Equal(shown, Text("ui_game1end/Image/Text1"));
-                if (level != "999") Assert.Equal(bar, Player.Find("ui_game1end/Image/Image/Image").GetComponent<Image>().fillAmount, 3);
+                Assert.Equal(bar, Player.Find("ui_game1end/Image/Image/Image").GetComponent<Image>().fillAmount, 3);
                 h.NoErrors();
             }
         }

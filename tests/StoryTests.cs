@@ -88,7 +88,7 @@ namespace Game.Tests
         [Fact]
         public void CharacterFigureNicknamesTipsAndTheWayBackToTheTitle()
         {
-            const string script = "*day\n[bg storage=bg1]\n[showfg storage=cha pos=c n=1]\n[showtalk]\n[showname name=cha n=2]\n[cnickname]拜見[hnickname]，也問候[cnickname1]。\n[p]\n"
+            const string script = "*day\n[bg storage=bg1]\n[showfg storage=cha pos=c n=1]\n[showtalk]\n[showname name=cha n=2]\n[cnickname]拜見[hnickname]，也問候[cnickname1]。\n[p]\n嗯[p]\n"
                 + "[tips num=1]\n[tips num=9]\n[movefg pos=c tar=l]\n[disfg pos=l]\n[select text1=a target1=*a text2=b target2=*b]\n*b\n[distalk]\n[disbg time=0.3]\n[showstart]\n[s]\n*a\n";
             using var h = Start(("endstart", "2"), ("event", script), ("cha1_chara", "12"), ("cha1friende1", "2"), ("heroine_name", "阿蘭"));
             var tree = h.Tree();
@@ -96,6 +96,7 @@ namespace Game.Tests
             Assert.Contains("林子衡", tree);
             Assert.NotNull(Example.Player.Find("fg_c/spine0/spine1/spine2/neck/face/hair"));
             Assert.Equal(2, UnityEngine.GameObject.Find("fg_c").GetComponent<UnityEngine.Animator>().GetInteger("posenum"));
+            Assert.Contains("\"嗯\"", Do(h, "click screentouch"));
             Assert.Contains("林子衡好像有點累了。", Do(h, "click screentouch"));
             tree = Do(h, "click ui_alert/button");
             Assert.DoesNotContain("ui_alert", tree);

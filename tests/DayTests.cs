@@ -9,17 +9,9 @@ namespace Game.Tests
 {
     public class DayTests
     {
-        // Starts the game with the save (and the texts) changed by set and plays from the title to the main screen.
         static Harness Main(Action<Dictionary<string, string>> set = null, Action<Dictionary<string, string>> texts = null)
         {
-            var h = new Harness();
-            h.Server.Save["endstart"] = "2";
-            set?.Invoke(h.Server.Save);
-            texts?.Invoke(h.Server.Af["CHZ"]);
-            h.Boot();
-            h.Do("click ui_opg1/opbt0/Button");
-            Assert.NotNull(Player.Find("ui_main"));
-            return h;
+            return Harness.MainScreen(s => { set?.Invoke(s.Save); texts?.Invoke(s.Af["CHZ"]); });
         }
 
         static Text Text(string path) => Player.Find(path).GetComponent<Text>();

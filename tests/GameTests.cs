@@ -11,12 +11,7 @@ namespace Game.Tests
         // Plays from the title into character 1's room at time 2 (the games' time), the save changed by set first.
         static Harness Room(Action<Dictionary<string, string>> set = null)
         {
-            var h = new Harness();
-            h.Server.Save["endstart"] = "2";
-            h.Server.Save["time"] = "2";
-            set?.Invoke(h.Server.Save);
-            h.Boot();
-            h.Do("click ui_opg1/opbt0/Button");
+            var h = Harness.MainScreen(s => { s.Save["time"] = "2"; set?.Invoke(s.Save); });
             h.Do("click ui_mainbt1");
             h.Do("click ui_listbt0");
             return h;

@@ -43,6 +43,20 @@ namespace Game.Tests
         /// <summary>Starts the game and runs it to the title.</summary>
         public Harness Boot() { Player.Boot(); return this; }
 
+        /// <summary>Starts the game with the server changed by set (after endstart "2") and plays from the title to the main screen.</summary>
+        public static Harness MainScreen(Action<GameServer> set = null, string platform = null)
+        {
+            var h = platform == null ? new Harness() : new Harness(("UNITY_PLATFORM", platform));
+            h.Server.Save["endstart"] = "2";
+            set?.Invoke(h.Server);
+            h.Boot();
+            // On the Android setting the signature check stops the start; go on as if it had let it through.
+            if (platform == "Android") h.Do("send afset");
+            h.Do("click ui_opg1/opbt0/Button");
+            Assert.NotNull(Player.Find("ui_main"));
+            return h;
+        }
+
         public string Do(string command) { return Player.Command(command); }
         public string Tree() { return Player.Command("tree"); }
         public StandIn.Received[] Posted(string file) { return Server.Snapshot().Where(r => r.FileName == file).ToArray(); }

@@ -9,17 +9,7 @@ namespace Game.Tests
 {
     public class MainTests
     {
-        // Starts the game with the save changed by set and plays from the title to the main screen.
-        static Harness Main(Action<Dictionary<string, string>> set = null)
-        {
-            var h = new Harness();
-            h.Server.Save["endstart"] = "2";
-            set?.Invoke(h.Server.Save);
-            h.Boot();
-            h.Do("click ui_opg1/opbt0/Button");
-            Assert.NotNull(Player.Find("ui_main"));
-            return h;
-        }
+        static Harness Main(Action<Dictionary<string, string>> set = null) { return Harness.MainScreen(s => set?.Invoke(s.Save)); }
 
         static string Text(string path) => Player.Find(path).GetComponent<Text>().text;
         static Dictionary<string, int> Data(Harness h, string file) => JsonConvert.DeserializeObject<Dictionary<string, int>>(h.Posted(file).Last().Form["data"]);

@@ -12,11 +12,7 @@ namespace Game.Tests
         // Plays from the title through the main screen into the room of character n (4 the poet), with the save changed by set.
         static Harness Room(int n = 1, Action<Dictionary<string, string>> set = null)
         {
-            var h = new Harness();
-            h.Server.Save["endstart"] = "2";
-            set?.Invoke(h.Server.Save);
-            h.Boot();
-            h.Do("click ui_opg1/opbt0/Button");
+            var h = Harness.MainScreen(s => set?.Invoke(s.Save));
             h.Do("click ui_main/ui_mainbt" + n);
             h.Do("click ui_listbt0");
             Assert.NotNull(Player.Find("ui_sys1"));

@@ -12,13 +12,7 @@ namespace Game.Tests
         // Plays from the title with the server changed by set into the poet's room, and opens its shop.
         static Harness Shop(Action<StandIn.GameServer> set = null, string platform = null)
         {
-            var h = platform == null ? new Harness() : new Harness(("UNITY_PLATFORM", platform));
-            h.Server.Save["endstart"] = "2";
-            set?.Invoke(h.Server);
-            h.Boot();
-            // On the Android setting the signature check stops the start; go on as if it had let it through.
-            if (platform == "Android") h.Do("send afset");
-            h.Do("click ui_opg1/opbt0/Button");
+            var h = Harness.MainScreen(set, platform);
             h.Do("click ui_main/ui_mainbt4");
             h.Do("click ui_blankbt/ui_listbt0");
             h.Do("click ui_sys/Button1");

@@ -218,6 +218,7 @@ namespace Example
             sb.Append(new string(' ', depth * 2)).Append(t.name);
             var text = t.gameObject.GetComponent<Text>();
             if (text != null && text.text.Length > 0) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+            if (text != null && text.text.Length > 0 && text.color != Color.white) sb.Append(" #").Append(Hex(text.color));
             var field = t.gameObject.GetComponent<InputField>();
             if (field != null) sb.Append(" [input \"").Append(field.text).Append("\"]");
             var button = t.gameObject.GetComponent<Button>();
@@ -226,6 +227,12 @@ namespace Example
             if (group != null && group.alpha < 1) sb.Append(" alpha=" + group.alpha.ToString("0.##"));
             sb.Append('\n');
             foreach (Transform c in t) Write(sb, c, depth + 1);
+        }
+
+        static string Hex(Color c)
+        {
+            Color32 c32 = c;
+            return c32.r.ToString("X2") + c32.g.ToString("X2") + c32.b.ToString("X2");
         }
 
         /// <summary>The lines of the tree that appeared (+) or went (-) since the last look.</summary>

@@ -24,7 +24,15 @@ public sealed partial class GameServer {
 
 	public string BaseUrl { get; private set; }
 	public List<Received> Requests { get; } = new();
-	public Dictionary<string, string> Save { get; } = ReadFlat("sf.json");
+	// The starting save; the setting STANDIN_SAVE names a data file laid over it (e.g. sfend.json, a save at the end of a term).
+	public Dictionary<string, string> Save { get; } = ReadSave();
+
+	static Dictionary<string, string> ReadSave() {
+		var save = ReadFlat("sf.json");
+		var over = Environment.GetEnvironmentVariable("STANDIN_SAVE");
+		if (!string.IsNullOrEmpty(over)) foreach (var kv in ReadFlat(over)) save[kv.Key] = kv.Value;
+		return save;
+	}
 
 	public static string DataDir => Path.Combine(AppContext.BaseDirectory, "data");
 	public static string ReadData(string rel) => File.ReadAllText(Path.Combine(DataDir, rel));

@@ -136,7 +136,7 @@ namespace Example
                 case "tap": if (!Tap(arg)) return "cannot tap " + arg; break;
                 case "key": Input.PressKey(Enum.Parse<KeyCode>(arg, true)); break;
                 case "wait": Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return Changes();
-                case "send": Send(arg, parts.Length > 2 ? parts[2] : null); break;
+                case "send": if (!Send(arg, parts.Length > 2 ? parts[2] : null)) return "no object for " + arg; break;
                 case "quit": Application.Quit(); return string.Empty;
                 default: return "unknown command " + parts[0];
             }
@@ -189,12 +189,14 @@ namespace Example
         }
 
         /// <summary>SendMessage to root, or to the named object of the tool scene ("obset.deleteself").</summary>
-        public void Send(string method, string arg)
+        public bool Send(string method, string arg)
         {
             var target = GameObject.Find("root");
             var dot = method.IndexOf('.');
             if (dot > 0) { target = Find(method.Substring(0, dot)); method = method.Substring(dot + 1); }
+            if (target == null) return false;
             Engine.Run(() => { if (arg == null) target.SendMessage(method); else target.SendMessage(method, arg); });
+            return true;
         }
 
         /// <summary>Active objects under myui, myalert and root with their texts and clickable buttons.</summary>

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -27,7 +28,6 @@ namespace Game.Tests
             return j;
         }
 
-        static string Text(string path) => Player.Find(path).GetComponent<Text>().text;
         static bool Clickable(string path) => Player.Find(path).GetComponent<Button>().Clickable;
         static string D(Received r) => JsonConvert.DeserializeObject<Dictionary<string, string>>(r.Form["data"])["d"];
 

@@ -3,6 +3,7 @@ using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -17,7 +18,6 @@ namespace Game.Tests
             return h;
         }
 
-        static string Text(string path) => Player.Find(path)?.GetComponent<Text>().text;
         static string Af(Harness h, string key) => h.Server.Af["CHZ"][key];
         static string Label(Harness h, int bt) => "\"" + Af(h, "ui_sysbt" + bt) + "\"";
         static string Grade(Harness h) => string.Concat(Enumerable.Range(0, 4).Select(i => Text("ui_gameend/Text" + i)));

@@ -57,6 +57,9 @@ namespace Game.Tests
             return h;
         }
 
+        /// <summary>The text shown at a path (null when nothing is there).</summary>
+        public static string Text(string path) { return Player.Find(path)?.GetComponent<UnityEngine.UI.Text>().text; }
+
         public string Do(string command) { return Player.Command(command); }
         public string Tree() { return Player.Command("tree"); }
         public StandIn.Received[] Posted(string file) { return Server.Snapshot().Where(r => r.FileName == file).ToArray(); }

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -11,7 +12,6 @@ namespace Game.Tests
     {
         static Harness Main(Action<Dictionary<string, string>> set = null) { return Harness.MainScreen(s => set?.Invoke(s.Save)); }
 
-        static string Text(string path) => Player.Find(path).GetComponent<Text>().text;
         static Dictionary<string, int> Data(Harness h, string file) => JsonConvert.DeserializeObject<Dictionary<string, int>>(h.Posted(file).Last().Form["data"]);
 
         [Fact]

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -20,7 +21,6 @@ namespace Game.Tests
             return h;
         }
 
-        static string Text(string path) => Player.Find(path).GetComponent<Text>().text;
         static string Af(Harness h, string key) => h.Server.Af["CHZ"][key];
         static string Data(Harness h, string file) => h.Posted(file).Single().Form["data"];
 

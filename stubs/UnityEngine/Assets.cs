@@ -13,7 +13,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(text); } }
     }
 
     public class Texture : Object
@@ -22,8 +21,8 @@ namespace UnityEngine
         public int height { get; protected set; }
     }
 
-    public enum TextureFormat { ARGB32, RGBA32, RGB24 }
-    public enum RenderTextureFormat { ARGB32, Default }
+    public enum TextureFormat { ARGB32 }
+    public enum RenderTextureFormat { ARGB32 }
 
     /// <summary>A texture of blank pixels: the stand-in renders nothing.</summary>
     public class Texture2D : Texture
@@ -57,15 +56,9 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Material() { }
-        public Material(Material source) { name = source.name; color = source.color; shader = source.shader; }
         readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out var v) ? v : 0f; }
     }
-    public class Shader : Object { }
 
     public class AudioClip : Object
     {
@@ -88,7 +81,6 @@ namespace UnityEngine
             return o;
         }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
         static string FileOf(string path, string ext)

@@ -30,7 +30,6 @@ namespace UnityEngine
             if (Dead(o)) return;
             Engine.destroyQueue.Add(o);
         }
-        public static void DestroyImmediate(Object o) { if (!Dead(o)) o.DestroyNow(); }
         internal virtual void DestroyNow() { destroyed = true; }
 
         public static Object Instantiate(Object original) { return original.CloneObject(); }
@@ -44,12 +43,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation);
-        }
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            var o = original.CloneObject();
-            if (o is GameObject go) go.transform.SetParent(parent, false);
-            return o;
         }
         internal virtual Object CloneObject() { return (Object)MemberwiseClone(); }
     }
@@ -85,7 +78,6 @@ namespace UnityEngine
         {
             get { for (var t = transform; t != null; t = t.parentT) if (!t.gameObject.selfActive) return false; return !destroyed; }
         }
-        internal bool InScene { get { return !transform.Root.gameObject.isAsset; } }
 
         public void SetActive(bool value)
         {
@@ -101,12 +93,6 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && t.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-        public T[] GetComponents<T>() where T : class { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>() where T : class { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
         {
@@ -177,7 +163,6 @@ namespace UnityEngine
                     if (t.gameObject.tag == tag && !t.gameObject.destroyed) list.Add(t.gameObject);
             return list.ToArray();
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 
         internal override void DestroyNow()
         {
@@ -217,11 +202,8 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return gameObject.GetComponent(t); }
         public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
         internal virtual void OnAdded() { }
@@ -281,15 +263,7 @@ namespace UnityEngine
             Engine.Advance(co);
             return co;
         }
-        public void StopCoroutine(Coroutine co) { if (co != null) { co.done = true; coroutines.Remove(co); } }
         public void StopAllCoroutines() { foreach (var co in coroutines) co.done = true; coroutines.Clear(); }
-        public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)); }
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            var m = Engine.FindMethod(GetType(), methodName, 0);
-            if (m != null) Engine.Invoke(this, m, new object[0]);
-        }
         internal override Component CloneFor(GameObject go)
         {
             var c = (MonoBehaviour)base.CloneFor(go);
@@ -460,7 +434,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.Log(message?.ToString() ?? "Null"); }
-        public static void LogWarning(object message) { Engine.Log("warning: " + message); }
         public static void LogError(object message) { Engine.LogError(message?.ToString() ?? "Null"); }
     }
 
@@ -474,6 +447,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get { return true; } }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
     }
 }

@@ -48,8 +48,8 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, IPhonePlayer, Android }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -91,12 +91,11 @@ namespace UnityEngine
         public static int GetInt(string key, int fallback) { return values.TryGetValue(key, out var v) ? Convert.ToInt32(v) : fallback; }
         public static void SetString(string key, string value) { values[key] = value; }
         public static void SetInt(string key, int value) { values[key] = value; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void Save() { File.WriteAllText(Settings.PrefsFile, JsonConvert.SerializeObject(values)); }
     }
 
-    public enum KeyCode { None, Escape, Return, Space }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { None, Escape }
+    public enum TouchPhase { Began }
     public struct Touch
     {
         public int fingerId;
@@ -111,7 +110,6 @@ namespace UnityEngine
         static bool mouseDown, mouseHeld;
         public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches { get; private set; } = new Touch[0];
-        public static int touchCount { get { return touches.Length; } }
 
         /// <summary>Presses the pointer at a screen position for the next frame.</summary>
         public static void Tap(Vector2 screen)

@@ -6,9 +6,6 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Material sharedMaterial { get; set; }
         public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
     }
@@ -17,7 +14,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
     }
 
     /// <summary>An orthographic camera; Render draws nothing.</summary>
@@ -56,16 +52,10 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public string state { get; set; } = string.Empty;
-        public float speed { get; set; } = 1f;
-        public void Play(string stateName) { state = stateName; }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
         public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
         internal override void AfterClone()
         {
             typeof(Animator).GetField(nameof(parameters), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
@@ -88,9 +78,7 @@ namespace UnityEngine
         public class MainModule { public bool loop { get; set; } = true; }
         public MainModule main { get; private set; } = new MainModule();
         public bool isPlaying { get; private set; }
-        public bool loop { get { return main.loop; } set { main.loop = value; } }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
         internal override void AfterClone() { main = new MainModule { loop = main.loop }; }
     }
 

@@ -16,8 +16,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        internal Transform Root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public Transform root { get { return Root; } }
 
         public Vector3 position
         {
@@ -45,7 +43,6 @@ namespace UnityEngine
                 return s;
             }
         }
-        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -71,10 +68,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } }
-        public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
-        public void SetSiblingIndex(int i) { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(System.Math.Min(i, parentT.children.Count), this); } }
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
 
         internal override Component CloneFor(GameObject go)
         {

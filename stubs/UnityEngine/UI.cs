@@ -11,11 +11,9 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         /// <summary>Calls each listener; an exception is logged and the next one still runs, as in Unity.</summary>
         public void Invoke() { foreach (var l in listeners.ToArray()) Engine.Run(() => l()); }
-        public int Count { get { return listeners.Count; } }
     }
 }
 
@@ -36,13 +34,11 @@ namespace UnityEngine.UI
 {
     using UnityEngine.Events;
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, UpperCenter }
 
     public class Graphic : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
@@ -52,7 +48,6 @@ namespace UnityEngine.UI
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
         public float lineSpacing { get; set; } = 1f;
-        public TextAnchor alignment { get; set; }
 
         /// <summary>A fixed measure: each character is fontSize wide, lines wrap at the rect width, each line is fontSize * lineSpacing high.</summary>
         public float preferredHeight
@@ -76,11 +71,6 @@ namespace UnityEngine.UI
         {
             if (sprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
         }
-    }
-
-    public class RawImage : Graphic
-    {
-        public Texture texture { get; set; }
     }
 
     public struct ColorBlock
@@ -130,7 +120,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         string value = string.Empty;
-        public class OnChangeEvent : UnityEvent { }
         public string text
         {
             get { return value; }
@@ -141,7 +130,6 @@ namespace UnityEngine.UI
                 if (shown != null) shown.text = this.value;
             }
         }
-        public int characterLimit { get; set; }
     }
 
     public class CanvasGroup : Behaviour
@@ -157,16 +145,10 @@ namespace UnityEngine.UI
     }
     public class Outline : Shadow { }
 
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
-    }
-
     /// <summary>Keeps the values the code sets; the stand-in places nothing.</summary>
     public abstract class LayoutGroup : Behaviour
     {
         public TextAnchor childAlignment { get; set; }
-        public RectOffset padding { get; set; } = new RectOffset();
     }
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -174,21 +156,12 @@ namespace UnityEngine.UI
         public float spacing { get; set; }
         public bool childControlHeight { get; set; } = true;
         public bool childControlWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
-        public bool childForceExpandWidth { get; set; } = true;
     }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
     public class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
-    }
-
-    public class ScrollRect : Behaviour
-    {
-        public RectTransform content { get; set; }
-        public float verticalNormalizedPosition { get; set; } = 1f;
     }
 }

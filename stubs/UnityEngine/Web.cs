@@ -26,7 +26,7 @@ namespace UnityEngine
             return Settings.ServerUrl.TrimEnd('/') + u.PathAndQuery;
         }
 
-        internal static Task<(int status, string body, string error)> Send(string url, WWWForm form, CancellationToken cancel)
+        internal static Task<(int status, string body)> Send(string url, WWWForm form, CancellationToken cancel)
         {
             Interlocked.Increment(ref Engine.webInFlight);
             return Task.Run(async () =>
@@ -38,9 +38,9 @@ namespace UnityEngine
                     request.Headers.Add("X-Requested-Host", new Uri(url).Host);
                     var reply = await client.SendAsync(request, cancel);
                     var body = await reply.Content.ReadAsStringAsync(cancel);
-                    return ((int)reply.StatusCode, body, reply.IsSuccessStatusCode ? null : ((int)reply.StatusCode) + " " + reply.ReasonPhrase);
+                    return ((int)reply.StatusCode, body);
                 }
-                catch (Exception e) { return (0, string.Empty, e.Message); }
+                catch (Exception) { return (0, string.Empty); }
                 finally { Interlocked.Decrement(ref Engine.webInFlight); }
             });
         }
@@ -48,13 +48,11 @@ namespace UnityEngine
 
     public class WWW : IDisposable
     {
-        readonly Task<(int status, string body, string error)> task;
+        readonly Task<(int status, string body)> task;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        public WWW(string url) { task = Http.Send(url, null, cancel.Token); }
         public WWW(string url, WWWForm form) { task = Http.Send(url, form, cancel.Token); }
         public bool isDone { get { return task.IsCompleted; } }
         public string text { get { return isDone ? task.Result.body : string.Empty; } }
-        public string error { get { return isDone ? task.Result.error : null; } }
         public void Dispose() { if (!isDone) cancel.Cancel(); }
     }
 }
@@ -70,7 +68,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         readonly string url;
-        Task<(int status, string body, string error)> task;
+        Task<(int status, string body)> task;
         public UnityWebRequest(string url) { this.url = url; }
         public bool isDone { get { return task != null && task.IsCompleted; } }
         public bool isNetworkError { get { return isDone && task.Result.status == 0; } }

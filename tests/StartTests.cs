@@ -95,10 +95,12 @@ namespace Game.Tests
             using var h = new Harness().Boot();
             h.Server.DelayNext(3);
             h.Do("send afset");
+            h.Do("wait 5");
             Assert.Equal("mmm.example", h.Server.Snapshot().Last().Host);
             h.Server.FailNext("<html><body>404 Not Found</body></html>");
             h.Do("send afset");
             Assert.Equal("mmm2.example", h.Posted("getaf.php").Last().Host);
+            h.Do("wait 5");
             h.Server.Answer13Next();
             h.Do("send afset");
             var tree = h.Tree();

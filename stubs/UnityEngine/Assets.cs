@@ -186,11 +186,14 @@ namespace UnityEngine
             return top;
         }
 
+        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
         static Type FindType(string name, string file)
         {
+            if (types.TryGetValue(name, out var known)) return known;
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                 foreach (var t in asm.GetTypes())
-                    if ((t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) return t;
+                    if ((t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) return types[name] = t;
             throw new FormatException(file + ": unknown component " + name);
         }
 

@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     public class DayTests
     {
-        static Harness Main(Action<Dictionary<string, string>> set = null, Action<Dictionary<string, string>> texts = null)
+        static Harness BootToMainScreen(Action<Dictionary<string, string>> set = null, Action<Dictionary<string, string>> texts = null)
         {
             return Harness.MainScreen(s => { set?.Invoke(s.Save); texts?.Invoke(s.Af["CHZ"]); });
         }
@@ -23,7 +23,6 @@ namespace Game.Tests
             h.Do("click screentouch");
         }
 
-        // An event that shows its name (two characters at least: readks drops a one-character text) and goes on with the day.
         static string Ev(string name) => "[showtalk]" + name + "[p][distalk][endevent func=checkdayend]";
 
         // Taps through the events and the summary, noting what showed and the clock the client had then.
@@ -41,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void RestPostsTheSlotAndTheSummaryShowsEachChangeThenTheMainScreen()
         {
-            using var h = Main();
+            using var h = BootToMainScreen();
             Rest(h);
             var sent = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data(h, "addtime.php"));
             Assert.Equal("0", sent["tempnum"]);
@@ -61,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void ActivityChosenInTheSendingEventPostsTheCharacterAndNumber()
         {
-            using var h = Main();
+            using var h = BootToMainScreen();
             h.Do("click ui_main/ui_mainbt2");
             h.Do("click ui_blankbt/ui_listbt0");
             // A game played in the room ends as disgameover0 does: the screen is cleared and the slot posted.
@@ -82,7 +81,7 @@ namespace Game.Tests
             static string Room(string name) => "[showtalk]" + name + "[p][distalk][s]";
             foreach (var (n, poetend1, label) in new[] { ("1", "", "in-room"), ("4", "", "poet-room"), ("4", "2", "poet-end") })
             {
-                using var h = Main(s =>
+                using var h = BootToMainScreen(s =>
                 {
                     s["poetend1"] = poetend1; s["cha1_sendday"] = "3/1"; s["inroom"] = "1";
                     s["event"] = "*day\n[endevent func=showmain]\n*intoroom\n" + Room("in-room") + "\n*intoroom_poet\n" + Room("poet-room") + "\n*intoroom_poet1\n" + Room("poet-end");
@@ -98,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void UnownedTrophyPostsAndItsBannerSlidesInStaysAndSlidesOutAnOwnedOnePostsNothing()
         {
-            using var h = Main(s => { s["tro1"] = "2"; s["tro7"] = ""; }, af => af["tro7"] = "");
+            using var h = BootToMainScreen(s => { s["tro1"] = "2"; s["tro7"] = ""; }, af => af["tro7"] = "");
             Assert.Empty(h.Posted("gettro.php"));
             h.Player.Send("gettro", "2");
             h.Player.Wait(1);
@@ -120,7 +119,7 @@ namespace Game.Tests
         [Fact]
         public void CheckDayEndRunsTheWaitingEventsInItsOrderSteppingTimeBackOnce()
         {
-            using (var h = Main(s =>
+            using (var h = BootToMainScreen(s =>
             {
                 s["cha3_dayevent2"] = Ev("d2"); s["dayevent"] = Ev("day"); s["dayeventp"] = Ev("dp");
                 s["cha2_dayevent0"] = Ev("d0"); s["cha1_dayevent1"] = Ev("d1");
@@ -134,7 +133,7 @@ namespace Game.Tests
                 Assert.NotNull(Player.Find("ui_main"));
                 h.NoErrors();
             }
-            using (var h = Main(s => { s["event_end"] = "[showtalk]end[p][distalk][s]"; s["dayevent"] = Ev("day"); s["cha1_dayevent2"] = Ev("d2"); }))
+            using (var h = BootToMainScreen(s => { s["event_end"] = "[showtalk]end[p][distalk][s]"; s["dayevent"] = Ev("day"); s["cha1_dayevent2"] = Ev("d2"); }))
             {
                 Rest(h);
                 Assert.Equal("smr@2,end@2", Run(h));
@@ -146,7 +145,7 @@ namespace Game.Tests
         [Fact]
         public void SteppingBackFromMorningWrapsToNightAndForwardWrapsToMorning()
         {
-            using var h = Main(s => { s["time"] = "3"; s["cha1_dayevent0"] = Ev("d0"); });
+            using var h = BootToMainScreen(s => { s["time"] = "3"; s["cha1_dayevent0"] = Ev("d0"); });
             Rest(h);
             Assert.Equal("1", h.Server.Save["time"]);
             Assert.Equal("d0@3,smr@1", Run(h));
@@ -157,7 +156,7 @@ namespace Game.Tests
         [Fact]
         public void SummaryShowsTirednessUpAndOtherStatsDownInRed()
         {
-            using var h = Main(s => { s["cha1_act"] = "4"; s["cha1_money"] = "50"; s["cha1_tired"] = "5"; s["cha2_act"] = "1"; });
+            using var h = BootToMainScreen(s => { s["cha1_act"] = "4"; s["cha1_money"] = "50"; s["cha1_tired"] = "5"; s["cha2_act"] = "1"; });
             Rest(h);
             Color32 red = new(255, 189, 189, 255), yellow = new(251, 255, 184, 255);
             var cases = new[] { ("Image0/Text1", "交際 12 => 15", yellow), ("Image0/Text2", "零用錢 50 => 30", red), ("Image0/Text3", "疲勞 5 => 3", yellow),

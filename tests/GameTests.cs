@@ -125,6 +125,7 @@ namespace Game.Tests
             {
                 Assert.DoesNotContain(Label(h, 7), h.Tree());
                 Assert.DoesNotContain(Label(h, 8), h.Tree());
+                h.NoErrors();
             }
             using (var h = Room(s => { s["time"] = "3"; s["cha1_game2rank3e1"] = "2"; }))
             {
@@ -133,6 +134,7 @@ namespace Game.Tests
                 h.Do("click ui_sys1/Button1");
                 Assert.Contains(Af(h, "game2rank0"), h.Tree());
                 Assert.DoesNotContain(Af(h, "game2rank9"), h.Tree());
+                h.NoErrors();
             }
             using (var h = Room(s => { s["firstgame1"] = "2"; s["item3_1"] = "0"; }))
             {
@@ -158,6 +160,7 @@ namespace Game.Tests
                 var regamec = typeof(gamestart).GetMethod("regamec", Own);
                 int Grade(int num) => (int)regamec.Invoke(h.Player.Game, new object[] { num, 30 });
                 Assert.Equal(new[] { 0, 0, 1, 1, 2, 2, 3, 3 }, new[] { -4, 9, 10, 19, 20, 29, 30, 45 }.Select(Grade));
+                h.NoErrors();
             }
             // Level, experience, touches (of game 1 rank 0: 8 is grade 3), game1exp0 -> the level and bar shown.
             foreach (var (level, exp, touch, per, shown, bar) in new[] {

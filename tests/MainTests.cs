@@ -10,14 +10,14 @@ namespace Game.Tests
 {
     public class MainTests
     {
-        static Harness Main(Action<Dictionary<string, string>> set = null) { return Harness.MainScreen(s => set?.Invoke(s.Save)); }
+        static Harness BootToMainScreen(Action<Dictionary<string, string>> set = null) { return Harness.MainScreen(s => set?.Invoke(s.Save)); }
 
         static Dictionary<string, int> Data(Harness h, string file) => JsonConvert.DeserializeObject<Dictionary<string, int>>(h.Posted(file).Last().Form["data"]);
 
         [Fact]
         public void MainScreenShowsTopBarSideButtonsCardsAndThePoet()
         {
-            using var h = Main(s => { s["mon"] = "10"; s["day"] = "21"; s["cha3_equit"] = "2"; s["cha1_act"] = "1"; });
+            using var h = BootToMainScreen(s => { s["mon"] = "10"; s["day"] = "21"; s["cha3_equit"] = "2"; s["cha1_act"] = "1"; });
             var tree = h.Tree();
             foreach (var t in new[] { "\"十月\"", "\"二十一日\"", "休息", "背包", "資訊", "詩人", "旅人" }) Assert.Contains(t, tree);
             Assert.Equal(h.Server.Save["money"], Text("ui_top/bg/Image/Text"));
@@ -34,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void SoundTogglesSetTheirVolumeAndAreKeptAcrossARestart()
         {
-            using var h = Main();
+            using var h = BootToMainScreen();
             h.Do("click ui_top/bg/Button");
             h.Do("click ui_musicset/Image/Button1");
             h.Do("click ui_musicset/Image/Button2");
@@ -42,6 +42,7 @@ namespace Game.Tests
             Assert.Equal(0f, GameObject.Find("se1").GetComponent<AudioSource>().volume);
             h.Do("click ui_musicset");
             Assert.Null(Player.Find("ui_musicset"));
+            h.NoErrors();
             h.Boot();
             Assert.Equal(0f, GameObject.Find("bgm").GetComponent<AudioSource>().volume);
             Assert.Equal(0f, GameObject.Find("se1").GetComponent<AudioSource>().volume);
@@ -56,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void RestRunsItsEventThenShowsThePayAndAdvancesTime()
         {
-            using var h = Main();
+            using var h = BootToMainScreen();
             h.Do("click ui_sys/Button1");
             Assert.Contains("今天不上課，到店裡幫忙了半天。", h.Tree());
             Assert.Null(Player.Find("ui_main"));
@@ -71,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void BagShowsKeptBooksAndItemsUsesAnItemGoesBackAndRestarts()
         {
-            using var h = Main(s => { s.Remove("item1_4"); s["cha1_height"] = "-2"; });
+            using var h = BootToMainScreen(s => { s.Remove("item1_4"); s["cha1_height"] = "-2"; });
             h.Do("click ui_sys/Button2");
             Assert.Equal("2/5", Text("ui_item/ui_item_num"));
             Assert.Equal(new[] { "阿光", "小雪" }, Player.Find("ui_item/Image/scrollrect/content").GetComponentsInChildren<Button>().Select(b => b.GetComponentInChildren<Text>().text));
@@ -107,7 +108,7 @@ namespace Game.Tests
         [Fact]
         public void ItemsRefuseWhatTheCharacterCannotTakeAndAnEmptyCount()
         {
-            using var h = Main(s =>
+            using var h = BootToMainScreen(s =>
             {
                 s["item3_4"] = "1"; s["item3_5"] = "1"; s["item3_6"] = "1";
                 s["cha1_height"] = "-2"; s["cha1_bval"] = "1.08"; s["cha2_height"] = "-1.2"; s["cha2_bval"] = "0.62";
@@ -139,7 +140,7 @@ namespace Game.Tests
         [Fact]
         public void InformationListsNoticesAndPagesRecordsFiftyAtATime()
         {
-            using var h = Main();
+            using var h = BootToMainScreen();
             h.Do("click ui_sys/Button3");
             var notices = Player.Find("ui_info/Image/scrollrect/content").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
             Assert.Equal(new[] { "本週考官重視名聲。", "本週特色：小鎮的孩子參加二段的比賽。", "推薦名次：新手、三段、五段。", "新手流行穩健的下法",
@@ -166,7 +167,7 @@ namespace Game.Tests
         [Fact]
         public void CharacterCardsOfAKeptAndAFixedCharacterAreComposedAndClosedByATap()
         {
-            using var h = Main();
+            using var h = BootToMainScreen();
             h.Do("click ui_sys/Button2");
             h.Do("click ui_itembt1/Button");
             var card = Player.Find("ui_chainfo/Canvas/button/Image").GetComponent<Image>();
@@ -187,7 +188,7 @@ namespace Game.Tests
         [Fact]
         public void RoomMenuOffersProfileOnlyWhenBusyAndTheProfileShowsItsRanks()
         {
-            using var h = Main(s => s["cha2_act"] = "4");
+            using var h = BootToMainScreen(s => s["cha2_act"] = "4");
             h.Do("click ui_main/ui_mainbt2");
             Assert.Equal(new[] { "資料" }, Player.Find("ui_blankbt").GetComponentsInChildren<Text>().Select(t => t.text));
             h.Do("click ui_blankbt");
@@ -226,9 +227,10 @@ namespace Game.Tests
                 ("-2", "999", "0", "1", "5", "16", "5尺8(174cm)", 1f, 0.5f, "普通"),
                 ("-1.69", "0", "5", "-1", "10", "41", "6尺(180cm)", 0.5f, 1f, "很差"),
             };
-            foreach (var c in cases)
+            for (int i = 0; i < cases.Length; i++)
             {
-                using var h = Main(s =>
+                var c = cases[i];
+                using var h = BootToMainScreen(s =>
                 {
                     (s["cha1_height"], s["cha1_fame"], s["cha1_game1exp"], s["cha1_commu"], s["cha1_game2exp"], s["cha1_feel"]) = (c.height, c.fame, c.exp1, c.commu, c.exp2, c.feel);
                     s["cha1_game3exp"] = "75"; s["poetend1"] = "2";
@@ -241,11 +243,15 @@ namespace Game.Tests
                 Assert.Equal(0.25f, Player.Find("ui_fginfo/Text6/Image/Image").GetComponent<Image>().fillAmount, 3);
                 Assert.Equal(c.mood, Text("ui_fginfo/Text12/Text"));
                 Assert.Equal(c.fame == "999", Player.Find("ui_fginfo/Text4/Text").GetComponent<Outline>().effectColor == new Color32(96, 77, 77, 255));
-                h.Do("click ui_fginfo");
-                h.Do("click ui_main/ui_mainbt4");
-                h.Do("click ui_blankbt/ui_listbt1");
-                Assert.Equal("很好", Text("ui_fginfo/Text12/Text"));
-                Assert.Equal("終於寫完了那首長詩，心情很好。", Text("ui_fginfo/Text3/Text"));
+                if (i == 0)
+                {
+                    // The poet's profile is the same in every case: checked once.
+                    h.Do("click ui_fginfo");
+                    h.Do("click ui_main/ui_mainbt4");
+                    h.Do("click ui_blankbt/ui_listbt1");
+                    Assert.Equal("很好", Text("ui_fginfo/Text12/Text"));
+                    Assert.Equal("終於寫完了那首長詩，心情很好。", Text("ui_fginfo/Text3/Text"));
+                }
                 h.NoErrors();
             }
         }

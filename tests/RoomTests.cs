@@ -49,9 +49,13 @@ namespace Game.Tests
             {
                 Assert.Equal(new[] { "交談", "教作詩" }, Buttons("ui_sys"));
                 Assert.Equal(new[] { "資訊", "下棋", "作詩", "離開" }, Buttons("ui_sys1"));
+                h.NoErrors();
             }
             using (var h = Room(2, s => { s["time"] = "3"; s["cha2_game2rank3e1"] = "2"; }))
+            {
                 Assert.Equal(new[] { "資訊", "作詩", "離開" }, Buttons("ui_sys1"));
+                h.NoErrors();
+            }
             using (var h = Room(1, s => { s["time"] = "2"; s["money"] = "40"; }))
             {
                 Assert.Equal(new[] { "資訊", "離開" }, Buttons("ui_sys1"));
@@ -123,6 +127,7 @@ namespace Game.Tests
                 Assert.Contains("不到一百", Said());
                 h.Do("click screentouch");
                 Assert.Equal("給零用錢", Buttons("ui_sys")[1]);
+                h.NoErrors();
             }
             using (var h = Room(1, s => { s["event_sendmoneye1"] = "2"; s["money"] = "1000"; }))
             {
@@ -163,6 +168,7 @@ namespace Game.Tests
                 h.Do("click ui_sys/Button2");
                 Assert.Contains("一本書也沒有", Said());
                 Assert.Empty(h.Posted("upsf.php"));
+                h.NoErrors();
             }
             using (var h = Room(1, s => s["event_sendbooke1"] = "2"))
             {
@@ -236,6 +242,7 @@ namespace Game.Tests
                 h.Do("click screentouch");
                 h.Do("tap labox");
                 Assert.Contains(Said(), Lines("momo.ks", "*handdn"));
+                h.NoErrors();
             }
             using (var h = Room(2, s => { s["time"] = "3"; s["cha2_feel"] = "40"; }))
             {
@@ -260,11 +267,13 @@ namespace Game.Tests
                 }
                 h.Do("tap rabox");
                 Assert.Contains(Said(), Lines("poetmomo.ks", "*handn"));
+                h.NoErrors();
             }
             using (var h = Room(4, s => s["event_poet1"] = "2"))
             {
                 h.Do("tap bhairbox");
                 Assert.Equal("「今晚有客人，改天吧。」", Said());
+                h.NoErrors();
             }
             using (var h = Room(4, s => s["poetend1"] = "2"))
             {

@@ -51,6 +51,7 @@ namespace Game.Tests
                 h.Boot();
                 Assert.Contains(h.Server.Af["CHZ"]["alert_onrestart"], h.Tree());
                 Assert.Empty(h.Posted("getreward.php"));
+                h.NoErrors();
             }
             using (var h = new Harness())
             {

@@ -25,6 +25,7 @@ namespace Game.Tests
             Assert.Contains("语言：简体", tree);
             Assert.DoesNotContain("語言：繁體", tree);
             Assert.Equal("CHS/", h.Posted("getaf.php").Last().Form["la"]);
+            h.NoErrors();
             h.Boot();
             Assert.Contains("开始游戏", h.Tree());
             Assert.Equal("CHS/", h.Posted("getaf.php").Last().Form["la"]);

@@ -78,23 +78,6 @@ namespace Example
             var shower = new GameObject("showtest").AddComponent<showtest>();
             shower.mTex = new RenderTexture(1024, 1024, 24);
             new GameObject("obset").AddComponent<obset>();
-            var tools = new GameObject("tools");
-            foreach (var view in new[] { "ui_gameend3", "ui_settlep" })
-                if (Resources.Load("ui/" + view, typeof(GameObject)) is GameObject v)
-                {
-                    var go = (GameObject)Object.Instantiate(v);
-                    go.name = view;
-                    go.transform.SetParent(tools.transform);
-                }
-            // A word of mini-game 2 under a bt0 and one under a bt1 parent; game2bt is off so its own 4-s fade does not remove them.
-            foreach (var word in new[] { "bt0_tool", "bt1_tool" })
-            {
-                var pose = new GameObject("pose");
-                pose.transform.SetParent(new GameObject(word).transform);
-                pose.transform.parent.SetParent(tools.transform);
-                pose.AddComponent<Animator>();
-                pose.AddComponent<game2bt>().enabled = false;
-            }
         }
 
         static GameObject Canvas(string name)
@@ -209,7 +192,7 @@ namespace Example
                 if (go != null) Write(sb, go.transform, 0);
             }
             foreach (var root in Engine.SceneRoots)
-                if (root.activeSelf && (root.GetComponent<SpriteRenderer>() != null || root.transform.childCount > 0) && !new[] { "myui", "myalert", "root", "faceswapper", "tools" }.Contains(root.name))
+                if (root.activeSelf && (root.GetComponent<SpriteRenderer>() != null || root.transform.childCount > 0) && !new[] { "myui", "myalert", "root", "faceswapper" }.Contains(root.name))
                     Write(sb, root.transform, 0);
             return sb.ToString();
         }

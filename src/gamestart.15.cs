@@ -802,6 +802,7 @@ public partial class gamestart : MonoBehaviour {
 		if (sf ["inroom"] != "1" || sf["tempnum"] == "0" || sf["tempnum"] == string.Empty) {
 			showmain();
 		} else {
+			tf ["tempnum"] = sf ["tempnum"];
 			if (sf ["tempnum"] == "4") {
 				readks (sf ["event"]);
 				if(sf["poetend1"]=="2"){

@@ -143,6 +143,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGameInARoomGoesBackIntoThatRoomAfterAnotherCharactersEvent()
+        {
+            using var h = BootToMainScreen(s => { s["time"] = "2"; s["cha3_tired"] = "9"; });
+            h.Do("click ui_mainbt1");
+            h.Do("click ui_listbt0");
+            // A game played in the room ends as disgameover0 does; the slot tires character 3 out.
+            h.Do("send disgameover0");
+            Assert.Equal("白雲累壞了，接下來得好好休息。@2,smr@3", Run(h));
+            h.Do("click ui_sys1/Button0");
+            Assert.Equal("林子衡", Text("ui_fginfo/Text1/Text").text);
+            h.NoErrors();
+        }
+
+        [Fact]
         public void SteppingBackFromMorningWrapsToNightAndForwardWrapsToMorning()
         {
             using var h = BootToMainScreen(s => { s["time"] = "3"; s["cha1_dayevent0"] = Ev("d0"); });

@@ -69,7 +69,7 @@ namespace Game.Tests
         }
 
         // Each character in play earns its enyi x50, x10 or x5 by its ending ("4" or none: as it is), the partner twice that;
-        // one out of play (equit 2) gets no card; the ending's post pays the server the same.
+        // one out of play (equit 2) gets no card; each card's popup leaves by itself (its animation calls endp); the ending's post pays the server the same.
         [Theory]
         [InlineData("1,4,2", "3,9,7", "2", "2", 150 + 18, 2)]
         [InlineData("2,3,", "7,4,5", "1", "1", 140 + 20 + 5, 3)]
@@ -84,10 +84,16 @@ namespace Game.Tests
                 s["cha3_equit"] = equit3;
                 s["event_lovenum"] = partner;
             });
-            h.Do("send endcha3");
-            h.Player.Settle(30);
+            h.Player.Send("endcha3", null);
+            var popups = new HashSet<UnityEngine.GameObject>();
+            for (int i = 0; i < 30 * 60; i++)
+            {
+                UnityEngine.Engine.Step();
+                popups.UnionWith(Player.Find("myui").transform.Cast<UnityEngine.Transform>().Where(t => t.name == "ui_settlep").Select(t => t.gameObject));
+            }
             Assert.Equal((m0 + gain).ToString(), gamestart.sf["money"]);
-            Assert.Equal(cards, Player.Find("myui").transform.Cast<UnityEngine.Transform>().Count(t => t.name == "ui_settlep"));
+            Assert.Equal(cards, popups.Count);
+            Assert.Null(Player.Find("ui_settlep"));
             h.Do("send end1");
             Assert.Equal((m0 + gain).ToString(), h.Server.Save["money"]);
             Assert.NotNull(Player.Find("ui_recokeep"));

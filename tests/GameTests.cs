@@ -96,6 +96,10 @@ namespace Game.Tests
             for (int i = 0; i < 7; i++) h.Do("click screentouch");
             Assert.Null(Player.Find("ui_yesorno"));
             var bts = Player.Find("ui_game2/bts").transform;
+            // Each word is posed as it appears (its animation calls cp): a scoring word 1 to 4, a penalty word 1.
+            Engine.Step();
+            foreach (Transform w in bts)
+                Assert.InRange(w.Find("pose").GetComponent<Animator>().GetInteger("posenum"), 1, w.name.StartsWith("bt0_") ? 4 : 1);
             var words = bts.Cast<Transform>().Select(t => t.name).ToList();
             var oldest = words[0];
             var word = words.First(n => n.StartsWith("bt0_") && n != oldest);
@@ -178,7 +182,11 @@ namespace Game.Tests
                 gamestart.tf["tempnum"] = "1";
                 gamestart.tf["temprank"] = "0";
                 Touches.SetValue(h.Player.Game, touch);
-                h.Do("send gameover1 1");
+                // The top grade's animation calls playse.
+                h.Player.Send("gameover1", "1");
+                h.Player.Wait(1);
+                Assert.Equal("opse", GameObject.Find("se1").GetComponent<AudioSource>().clip.name);
+                h.Player.Settle();
                 Assert.Equal(shown, Text("ui_game1end/Image/Text1"));
                 Assert.Equal(bar, Player.Find("ui_game1end/Image/Image/Image").GetComponent<Image>().fillAmount, 3);
                 h.NoErrors();

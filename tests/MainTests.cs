@@ -177,6 +177,12 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("ui_chainfoimg(Clone)"));
             h.Do("click ui_chainfo/Canvas/button");
             Assert.Null(Player.Find("ui_chainfo"));
+            // A kept character the save carries no fields of is fetched.
+            h.Do("click ui_itembt4/Button");
+            Assert.Equal("103", h.Posted("getrecha.php").Single().Form["data"]);
+            Assert.NotNull(Player.Find("ui_chainfo/Canvas/button/Image").GetComponent<Image>().sprite);
+            Assert.Null(Player.Find("waiticon"));
+            h.Do("click ui_chainfo/Canvas/button");
             h.Do("click ui_item/backbt");
             h.Do("click ui_sys/Button3");
             h.Do("click ui_info/bt2");

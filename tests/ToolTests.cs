@@ -1,4 +1,5 @@
-// J34 back key, J35 signature check, J37 test event, J38 activation numbers, J39 FaceSwapper, J40 small components.
+// J34 back key, J35 signature check, J37 test event, J38 activation numbers, J39 FaceSwapper, J40 small components
+// (those their animations call are tested where their views show: GameTests, EndingTests).
 using Example;
 using UnityEngine;
 using Xunit;
@@ -94,7 +95,7 @@ namespace Game.Tests
             Assert.Equal(1, Player.Find(face).transform.childCount);
             Assert.Same(fading, Of<SpriteRenderer>(face + "/faceimg"));
             Assert.Equal(1f, fading.color.a);
-            Assert.Null(fading.sprite);
+            Assert.Equal("fg_myy_face4", fading.sprite.name);
             h.Do("send faceswapper.changepos");
             Assert.Equal("fg_myy_face0", Of<SpriteRenderer>(face + "/faceimg").sprite.name);
             Assert.Equal(0, Of<Animator>("fg_myy").GetInteger("posenum"));
@@ -116,13 +117,6 @@ namespace Game.Tests
         public void SmallComponentsEachDoTheirOneThing()
         {
             using var h = new Harness().Boot();
-            h.Do("send ui_gameend3.playse");
-            var se = GameObject.Find("se1").GetComponent<AudioSource>();
-            Assert.Equal(("opse", true), (se.clip.name, se.isPlaying));
-
-            h.Do("send ui_settlep.endp");
-            Assert.Null(Player.Find("ui_settlep"));
-
             h.Do("send obset.deleteself");
             Assert.NotNull(Player.Find("obset"));
             Assert.Null(Of<obset>("obset"));
@@ -131,12 +125,6 @@ namespace Game.Tests
             var sprite = Of<SpriteRenderer>("temp1").sprite;
             Assert.Equal(("mm", 1024f), (sprite.texture.name, sprite.rect.width));
             Assert.True(File.Exists(Application.dataPath + "/mm.png"));
-
-            var poses = Enumerable.Range(0, 12).Select(_ => { h.Do("send bt0_tool/pose.cp"); return Of<Animator>("bt0_tool/pose").GetInteger("posenum"); }).ToList();
-            Assert.All(poses, n => Assert.InRange(n, 1, 4));
-            Assert.True(poses.Distinct().Count() > 1);
-            h.Do("send bt1_tool/pose.cp");
-            Assert.Equal(1, Of<Animator>("bt1_tool/pose").GetInteger("posenum"));
             h.NoErrors();
         }
     }

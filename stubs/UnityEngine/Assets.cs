@@ -136,7 +136,9 @@ namespace UnityEngine
     /// Components come after the colon; each takes (key=value ...) for the values the code reads,
     /// set by name on the component (numbers, true/false, x,y[,z] vectors, r,g,b[,a] colours,
     /// enum names, and asset paths for sprites, clips, materials and sprite meshes).
-    /// `RectTransform(sizeDelta=200,40)` makes the object a UI object. Types are found by name in
+    /// `RectTransform(sizeDelta=200,40)` makes the object a UI object. `Animator(eventMethod=endp eventTime=1.5)`
+    /// stands for an animation event: endp is sent to the object's scripts 1.5 s after the animation
+    /// starts playing (when the object first runs, or on Animator.Play). Types are found by name in
     /// the engine and in the game's own assembly. Lines starting with # are comments.
     /// </summary>
     public static class ViewReader

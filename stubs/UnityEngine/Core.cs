@@ -307,7 +307,7 @@ namespace UnityEngine
         public static IEnumerable<GameObject> SceneRoots { get { return roots.Where(r => !r.destroyed).ToArray(); } }
         public static bool WebBusy { get { return webInFlight > 0; } }
 
-        /// <summary>One frame: Start, Update, coroutines, then the destroys of the frame.</summary>
+        /// <summary>One frame: Start, Update, animation events, coroutines, then the destroys of the frame.</summary>
         public static void Step()
         {
             if (webInFlight > 0)
@@ -318,7 +318,6 @@ namespace UnityEngine
             lastFrame = DateTime.UtcNow;
             Time.deltaTime = FrameTime;
             Time.time += FrameTime;
-            Time.frameCount++;
             inFrame = true;
             var behaviours = roots.ToArray().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToArray();
             foreach (var b in behaviours)
@@ -329,6 +328,8 @@ namespace UnityEngine
             }
             foreach (var b in behaviours)
                 if (b.started && !b.destroyed && b.isActiveAndEnabled) Call(b, "Update");
+            foreach (var an in roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Animator>()).ToArray())
+                if (!an.destroyed) an.Tick();
             foreach (var b in roots.ToArray().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).ToArray())
                 foreach (var co in b.coroutines.ToArray()) if (!co.done && Ready(co)) Advance(co);
             inFrame = false;
@@ -441,7 +442,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = Engine.FrameTime;
-        public static int frameCount { get; internal set; }
     }
 
     public class AsyncOperation : YieldInstruction

@@ -52,7 +52,20 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public string state { get; set; } = string.Empty;
-        public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
+        // The event the view's animation calls: a method of the object's scripts, sent eventTime seconds after the animation starts playing (none when empty).
+        internal string eventMethod = string.Empty;
+        internal float eventTime;
+        float played;
+        bool fired;
+        public void Play(string stateName, int layer, float normalizedTime) { state = stateName; played = 0; fired = false; }
+        internal void Tick()
+        {
+            if (eventMethod.Length == 0 || fired || !isActiveAndEnabled) return;
+            played += Time.deltaTime;
+            if (played < eventTime - 0.00001f) return;
+            fired = true;
+            gameObject.SendMessage(eventMethod);
+        }
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }

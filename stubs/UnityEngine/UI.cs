@@ -75,18 +75,13 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
-        public float colorMultiplier;
-        public static ColorBlock defaultColorBlock
-        {
-            get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray, disabledColor = Color.gray, colorMultiplier = 1 }; }
-        }
+        public Color normalColor;
     }
 
     public class Selectable : Behaviour
     {
         public bool interactable { get; set; } = true;
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white };
         /// <summary>A click reaches it only when active, enabled, interactable and no parent CanvasGroup blocks it.</summary>
         public bool Clickable
         {

@@ -50,8 +50,10 @@ namespace UnityEngine
     {
         readonly Task<(int status, string body)> task;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        // As in the engine, a request is never done in the frame it was made in.
+        readonly float made = Time.time;
         public WWW(string url, WWWForm form) { task = Http.Send(url, form, cancel.Token); }
-        public bool isDone { get { return task.IsCompleted; } }
+        public bool isDone { get { return task.IsCompleted && Time.time > made; } }
         public string text { get { return isDone ? task.Result.body : string.Empty; } }
         public void Dispose() { if (!isDone) cancel.Cancel(); }
     }
@@ -69,12 +71,14 @@ namespace UnityEngine.Networking
     {
         readonly string url;
         Task<(int status, string body)> task;
+        float sent;
         public UnityWebRequest(string url) { this.url = url; }
-        public bool isDone { get { return task != null && task.IsCompleted; } }
+        public bool isDone { get { return task != null && task.IsCompleted && Time.time > sent; } }
         public bool isNetworkError { get { return isDone && task.Result.status == 0; } }
         public bool isHttpError { get { return isDone && task.Result.status >= 400; } }
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
+            sent = Time.time;
             task = Http.Send(url, null, CancellationToken.None);
             return new UnityWebRequestAsyncOperation { request = this };
         }

@@ -11,7 +11,7 @@ namespace StandIn {
 public sealed class EndpointAttribute(string fileName) : Attribute { public string FileName { get; } = fileName; }
 
 // Host: the host the client named (the stand-in engine sends it in X-Requested-Host).
-public sealed record Received(string Path, string FileName, Dictionary<string, string> Form, string Host = "");
+public sealed record Received(string FileName, Dictionary<string, string> Form, string Host = "");
 
 public sealed partial class GameServer {
 	readonly HttpListener listener = new();
@@ -101,7 +101,7 @@ public sealed partial class GameServer {
 			var nv = System.Web.HttpUtility.ParseQueryString(q, Encoding.UTF8);
 			foreach (string k in nv) if (k != null) form[k] = nv[k];
 		}
-		lock (Requests) Requests.Add(new Received(path, file, form, c.Request.Headers["X-Requested-Host"] ?? ""));
+		lock (Requests) Requests.Add(new Received(file, form, c.Request.Headers["X-Requested-Host"] ?? ""));
 		string over; double delay;
 		lock (gate) { over = nextBody; delay = nextDelay; nextDelay = 0; if (--failCount <= 0) nextBody = null; }
 		if (delay > 0) Thread.Sleep(TimeSpan.FromSeconds(delay));

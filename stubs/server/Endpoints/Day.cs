@@ -21,7 +21,7 @@ public sealed partial class GameServer {
 	static string DayEvent(string label) => "[jump target=*" + label + "]\n" + ReadScript("scripts/day.ks");
 
 	// addtime posts the save's changes since the last reply (tempnum, la, a game's result, ...): they are kept,
-	// a slot passes for every character in play, the clock moves on and the events it brings are set.
+	// a slot passes for every character in play (a new day gives back its gifts), the clock moves on and the events it brings are set.
 	[Endpoint("addtime.php")]
 	string AddTime(Dictionary<string, string> form) {
 		foreach (var kv in JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data")) ?? new()) Save[kv.Key] = kv.Value;
@@ -43,6 +43,7 @@ public sealed partial class GameServer {
 			for (int j = 1; j <= 3; j++) t[c + "_change" + j + "name"] = j <= Acts[a].Length ? Acts[a][j - 1].stat.ToString() : "";
 			foreach (var (s, d) in Acts[a]) t[c + "_" + Stats[s]] = F(v[s] = Math.Clamp(v[s] + d, 0, s == 4 ? TiredMax : double.MaxValue));
 			t[c + "_lastact"] = a.ToString();
+			if (newDay) t[c + "_daymoney"] = t[c + "_daybook"] = "";
 			t[c + "_changerank"] = "0";
 			if (Ladder.TryGetValue(a, out var g)) {
 				int i = Enumerable.Range(0, 10).First(r => r == 9 || Save.GetValueOrDefault(c + "_game" + g + "rank" + r + "e1") != "2");

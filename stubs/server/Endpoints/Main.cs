@@ -42,11 +42,11 @@ public sealed partial class GameServer {
 	[Endpoint("restart.php")]
 	string Restart(Dictionary<string, string> form) => Change(new() { ["item3_12"] = F(Math.Max(0, Val("item3_12") - 1)), ["endstart"] = "3" });
 
-	// A recorded character's fields (c<id>_...), posted as data by showrecha1.
+	// A kept or recorded character's fields (c<id>_...), posted as data by showrecha1.
 	[Endpoint("getrecha.php")]
 	string GetRecha(Dictionary<string, string> form) {
-		var pre = "c" + Get(form, "data") + "_";
-		return Json(Recorded.Where(kv => kv.Key.StartsWith(pre)).ToDictionary(kv => kv.Key, kv => kv.Value));
+		var id = Get(form, "data");
+		return Json(Own(id).ToDictionary(kv => "c" + id + "_" + kv.Key, kv => kv.Value));
 	}
 
 	[Endpoint("intoroom.php")]

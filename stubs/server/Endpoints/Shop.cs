@@ -8,8 +8,8 @@ namespace StandIn {
 public sealed partial class GameServer {
 	// Receipts the app store issued (payload -> product id): none, as the stand-in store takes no payment; only a test adds the one it let through.
 	public Dictionary<string, string> Receipts { get; } = new();
-	// Payment orders made (order id -> product id); nothing ever pays them.
-	public Dictionary<string, string> Orders { get; } = new();
+	// Payment orders made; nothing ever pays them.
+	int orders;
 
 	double ShopAf(Dictionary<string, string> form, string key) => double.TryParse(Af[La(form)].GetValueOrDefault(key, ""), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0;
 
@@ -82,17 +82,13 @@ public sealed partial class GameServer {
 
 	// The web payment (getandroidbuy1): an order for the product posted as gooddata; its id is the reply.
 	[Endpoint("createorder.php")]
-	string CreateOrder(Dictionary<string, string> form) => NewOrder("PAY-", Get(form, "gooddata"));
+	string CreateOrder(Dictionary<string, string> form) => NewOrder("PAY-");
 
 	// The wallet app payment (getandroidbuy2): the order text the app is handed.
 	[Endpoint("orderinfo.php")]
-	string OrderInfo(Dictionary<string, string> form) => "order=" + NewOrder("WAL-", Get(form, "data")) + "&product=" + Get(form, "data");
+	string OrderInfo(Dictionary<string, string> form) => "order=" + NewOrder("WAL-") + "&product=" + Get(form, "data");
 
-	string NewOrder(string kind, string product) {
-		var id = kind + (Orders.Count + 1);
-		Orders[id] = product;
-		return id;
-	}
+	string NewOrder(string kind) => kind + ++orders;
 
 	// The order checks: nothing pays here, so every order is reported not paid (geta 0, no fish).
 	[Endpoint("verifyorder.php"), Endpoint("checkorder.php")]

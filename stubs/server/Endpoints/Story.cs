@@ -10,18 +10,32 @@ public sealed partial class GameServer {
 
 	// A new character in slot n: every field creatcha, getcha and calsf read, varied by seed.
 	static Dictionary<string, string> Character(int n, int seed, string name = null) {
+		var c = Looks(seed, name).ToDictionary(kv => "cha" + n + "_" + kv.Key, kv => kv.Value);
+		c["cha" + n + "friende1"] = "1";
+		return c;
+	}
+
+	// A new character's fields by field name (height below the item-4 limit for two seeds in three).
+	static Dictionary<string, string> Looks(int seed, string name = null) {
 		string l = name?[..1] ?? Surnames[seed % Surnames.Length], f = name?[1..] ?? Given[seed % Given.Length], s = (seed % 3 + 1).ToString();
 		var t = new Dictionary<string, string> {
 			["name"] = l + f, ["namel"] = l, ["namef"] = f, ["namen"] = "小" + f[^1..], ["is1pic"] = "0", ["pic"] = "", ["chara"] = new[] { "1", "2", "12" }[seed % 3],
-			["type"] = (seed % 2).ToString(), ["height"] = "0", ["cloth"] = "1", ["clothlayernum"] = "2", ["clothpat0"] = s, ["clothpat1"] = "1",
+			["type"] = (seed % 2).ToString(), ["height"] = new[] { "-2.2", "-1.6", "-1.2" }[seed % 3], ["cloth"] = "1", ["clothlayernum"] = "2", ["clothpat0"] = s, ["clothpat1"] = "1",
 			["clothval0"] = "1", ["clothsat0"] = "1", ["clothhue0"] = "0." + s, ["clothval1"] = "1", ["clothsat1"] = "1", ["clothhue1"] = "0",
 			["bval"] = "1", ["bsat"] = "1", ["hair"] = new[] { "1", "2", "7" }[seed % 3], ["hval"] = "1", ["hsat"] = "1", ["hhue"] = "0." + s, ["fw"] = "1",
 			["mou"] = s, ["bow"] = "1", ["eye"] = s, ["ec"] = "0." + s, ["ah1"] = (seed % 3).ToString(), ["ah2"] = "0", ["opn"] = Jobs[seed % 3],
-			["story"] = f + "剛來到書院。", ["meet"] = "0", ["fame"] = "0", ["commu"] = "0", ["knowledge"] = "0", ["money"] = "0", ["tired"] = "0", ["feel"] = "3", ["equit"] = "1",
+			["story"] = f + "剛來到書院。", ["meet"] = "0", ["fame"] = "0", ["commu"] = "0", ["knowledge"] = "0", ["money"] = "0", ["tired"] = "0", ["feel"] = "3", ["equit"] = "1", ["enyi"] = "0",
 		};
-		var c = t.ToDictionary(kv => "cha" + n + "_" + kv.Key, kv => kv.Value);
-		c["cha" + n + "friende1"] = "1";
-		return c;
+		return t;
+	}
+
+	// A kept or recorded character's own fields by field name: a made one under the name the keep box gives it,
+	// with the fields the records (recha.json) and the save carry for it (c<id>_<field>) over it.
+	Dictionary<string, string> Own(string id) {
+		var slot = Save.FirstOrDefault(kv => kv.Key.StartsWith("item1_") && kv.Value == id).Key;
+		var t = Looks(id.Length, slot == null ? null : Save.GetValueOrDefault(slot + "name"));
+		foreach (var kv in Recorded.Concat(Save).Where(kv => kv.Key.StartsWith("c" + id + "_"))) t[kv.Key[(id.Length + 2)..]] = kv.Value;
+		return t;
 	}
 
 	// creat4cha2 posts {"heroine_name":...,"la":...}: the slots after those filled from the keep box
@@ -36,7 +50,7 @@ public sealed partial class GameServer {
 	}
 
 	// enterusekeep posts {"n0":i,"n1":j,...,"la":...}: kept character item1_<i> comes back as cha1, the next as cha2, ...
-	// (its recorded fields over a made one), and leaves the box ("-1").
+	// (its own fields over a made one), and leaves the box ("-1").
 	[Endpoint("usekeep.php")]
 	string UseKeep(Dictionary<string, string> form) {
 		var d = JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data"));
@@ -45,7 +59,7 @@ public sealed partial class GameServer {
 		for (; d.TryGetValue("n" + n, out var i); n++) {
 			var id = Save.GetValueOrDefault("item1_" + i, "");
 			foreach (var kv in Character(n + 1, id.Length, Save.GetValueOrDefault("item1_" + i + "name"))) t[kv.Key] = kv.Value;
-			foreach (var kv in Recorded.Where(kv => kv.Key.StartsWith("c" + id + "_"))) t["cha" + (n + 1) + kv.Key[(id.Length + 1)..]] = kv.Value;
+			foreach (var kv in Own(id)) t["cha" + (n + 1) + "_" + kv.Key] = kv.Value;
 			t["item1_" + i] = "-1";
 		}
 		t["usekeep"] = n.ToString();

@@ -19,11 +19,13 @@ public sealed partial class GameServer {
 
 	// The reward table the title badge and showreward0 read: num, then r0, r1, ... each row as JSON text.
 	[Endpoint("getreward.php")]
-	string GetReward(Dictionary<string, string> form) {
+	string GetReward(Dictionary<string, string> form) => Json(RewardTable(form));
+
+	Dictionary<string, string> RewardTable(Dictionary<string, string> form) {
 		var rows = Rewards[La(form)];
 		var t = new Dictionary<string, string> { ["num"] = rows.Count.ToString() };
 		for (int i = 0; i < rows.Count; i++) t["r" + i] = Json(rows[i]);
-		return Json(t);
+		return t;
 	}
 
 	// Claims the reward whose sqlid is posted as data; answers the table without it.
@@ -46,7 +48,12 @@ public sealed partial class GameServer {
 	[Endpoint("changepw.php")]
 	string ChangePw(Dictionary<string, string> form) => "1";
 
+	// The save, with the reward table in it as well: the title the story returns to (showstart4, showreward) reads it from the save.
 	[Endpoint("getsf.php")]
-	string GetSf(Dictionary<string, string> form) => Json(Save);
+	string GetSf(Dictionary<string, string> form) {
+		var t = new Dictionary<string, string>(Save);
+		foreach (var kv in RewardTable(form)) t[kv.Key] = kv.Value;
+		return Json(t);
+	}
 }
 }

@@ -319,7 +319,8 @@ namespace UnityEngine
             Time.deltaTime = FrameTime;
             Time.time += FrameTime;
             inFrame = true;
-            var behaviours = roots.ToArray().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).ToArray();
+            var active = roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Behaviour>()).ToArray();
+            var behaviours = active.OfType<MonoBehaviour>().ToArray();
             foreach (var b in behaviours)
             {
                 if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
@@ -328,7 +329,7 @@ namespace UnityEngine
             }
             foreach (var b in behaviours)
                 if (b.started && !b.destroyed && b.isActiveAndEnabled) Call(b, "Update");
-            foreach (var an in roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Animator>()).ToArray())
+            foreach (var an in active.OfType<Animator>())
                 if (!an.destroyed) an.Tick();
             foreach (var b in roots.ToArray().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).ToArray())
                 foreach (var co in b.coroutines.ToArray()) if (!co.done && Ready(co)) Advance(co);

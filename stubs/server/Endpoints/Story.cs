@@ -8,14 +8,15 @@ public sealed partial class GameServer {
 	static readonly string[] Surnames = { "陳", "沈", "周", "韓", "葉" }, Given = { "少游", "逸之", "明遠", "子瞻", "文若", "安道" }, Jobs = { "書生", "琴師", "畫師" };
 	int made;
 
-	// A new character in slot n: every field creatcha, getcha and calsf read, varied by seed.
-	static Dictionary<string, string> Character(int n, int seed, string name = null) {
-		var c = Looks(seed, name).ToDictionary(kv => "cha" + n + "_" + kv.Key, kv => kv.Value);
+	// A character in slot n from its fields by field name (Looks or Own).
+	static Dictionary<string, string> Character(int n, Dictionary<string, string> fields) {
+		var c = fields.ToDictionary(kv => "cha" + n + "_" + kv.Key, kv => kv.Value);
 		c["cha" + n + "friende1"] = "1";
 		return c;
 	}
 
-	// A new character's fields by field name (height below the item-4 limit for two seeds in three).
+	// A new character's fields by field name: every field creatcha, getcha and calsf read, varied by seed
+	// (height below the item-4 limit for two seeds in three).
 	static Dictionary<string, string> Looks(int seed, string name = null) {
 		string l = name?[..1] ?? Surnames[seed % Surnames.Length], f = name?[1..] ?? Given[seed % Given.Length], s = (seed % 3 + 1).ToString();
 		var t = new Dictionary<string, string> {
@@ -45,7 +46,7 @@ public sealed partial class GameServer {
 		var d = JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data"));
 		var t = new Dictionary<string, string> { ["heroine_name"] = d["heroine_name"], ["endstart"] = "2", ["usekeep"] = "0" };
 		for (int n = int.TryParse(Save.GetValueOrDefault("usekeep"), out var k) ? k + 1 : 1; n <= 3; n++)
-			foreach (var kv in Character(n, ++made)) t[kv.Key] = kv.Value;
+			foreach (var kv in Character(n, Looks(++made))) t[kv.Key] = kv.Value;
 		return Change(t);
 	}
 
@@ -58,8 +59,7 @@ public sealed partial class GameServer {
 		int n = 0;
 		for (; d.TryGetValue("n" + n, out var i); n++) {
 			var id = Save.GetValueOrDefault("item1_" + i, "");
-			foreach (var kv in Character(n + 1, id.Length, Save.GetValueOrDefault("item1_" + i + "name"))) t[kv.Key] = kv.Value;
-			foreach (var kv in Own(id)) t["cha" + (n + 1) + "_" + kv.Key] = kv.Value;
+			foreach (var kv in Character(n + 1, Own(id))) t[kv.Key] = kv.Value;
 			t["item1_" + i] = "-1";
 		}
 		t["usekeep"] = n.ToString();

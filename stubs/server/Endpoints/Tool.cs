@@ -10,7 +10,7 @@ public sealed partial class GameServer {
 	string TestEvent(Dictionary<string, string> form) {
 		var d = JsonConvert.DeserializeObject<Dictionary<string, string>>(Get(form, "data"));
 		var cha = "cha" + d["num"];
-		var t = Character(int.Parse(d["num"]), 1);
+		var t = Character(int.Parse(d["num"]), Looks(1));
 		t[cha + "_chara"] = d["chara"];
 		t[cha + "_type"] = d["type"];
 		t["text"] = ReadData("scripts/testevent.ks");

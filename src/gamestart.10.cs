@@ -38,18 +38,17 @@ public partial class gamestart : MonoBehaviour {
 		// hides every later record. total1 stops one past the last record: with 120 records it
 		// ends at 121.
 		for(;sf["re"+total1+"t"]!=string.Empty;total1++){}
-		// Up to 50 records fit one page, so the page selector is hidden and page 1 is shown
-		// directly.
-		if(total1<=50){
+		// Up to 50 records (total1 up to 51) fit one page, so the page selector is hidden and
+		// page 1 is shown directly.
+		if(total1<=51){
 			clone1.transform.Find("Image1").gameObject.SetActive(false);
 			showinfo2_1(1,1);
 		}else{
 			clone1.transform.Find("Image1").gameObject.SetActive(true);
 			GameObject content = clone1.transform.Find("Image1/scrollrect/content").gameObject;
 			// Number of 50-record pages, where total1-1 is the record count. Example: 120 records
-			// give (121-1)/50+1 = 3 pages; exactly 100 give (101-1)/50+1 = 3, so the last page can
-			// be empty.
-			int all1 = (total1-1)/50+1;
+			// give (121-2)/50+1 = 3 pages; exactly 100 give (101-2)/50+1 = 2.
+			int all1 = (total1-2)/50+1;
 			// Page buttons are added from the highest page down, so the newest range comes first
 			// in the list.
 			for (int i = all1; i >= 1; i--){

@@ -573,7 +573,8 @@ public partial class gamestart : MonoBehaviour  {
 		tf["tempitem"]=num;
 		
 		
-		// The busy marker stays on from the moment a coin is chosen until a sale completes.
+		// The busy marker stays on from the moment a coin is chosen until a sale completes or the
+		// dialog is closed.
 		GameObject.Find("ui_shop").transform.Find("Image/scrollrect/content/ui_itembt"+num+"/Image").gameObject.SetActive(true);
 		
 		GameObject clone1 = (GameObject)Instantiate(myload("ui/ui_shoptip",typeof(GameObject)));
@@ -618,10 +619,12 @@ public partial class gamestart : MonoBehaviour  {
 			StartCoroutine(FadeOut(clone1,0.3f,"",0,0,true,null));
 		});		
 			
-		// A click on the dialog background closes it without selling anything.
+		// A click on the dialog background closes it without selling anything, and clears the
+		// busy marker.
 		button1 = clone1.gameObject.GetComponent<Button>();
 		button1.onClick.RemoveAllListeners();
 		button1.onClick.AddListener(()=>{
+			GameObject.Find("ui_shop").transform.Find("Image/scrollrect/content/ui_itembt"+num+"/Image").gameObject.SetActive(false);
 			StartCoroutine(FadeOut(clone1,0.3f,"",0,0,true,null));
 		});	
 

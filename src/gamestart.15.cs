@@ -384,9 +384,7 @@ public partial class gamestart : MonoBehaviour {
 				
 				string mytext="";
 				if(ran==0){
-					// Random.Range with ints never returns the upper bound, so the last tag in the
-					// list is never chosen.
-					mytext=mytag0[UnityEngine.Random.Range(0,mytag0.Length-1)];
+					mytext=mytag0[UnityEngine.Random.Range(0,mytag0.Length)];
 					UnityEngine.Color buttonNormalColor=(UnityEngine.Color)new Color32(231, 231, 255, 255);
 					UnityEngine.Color textNormalColor=(UnityEngine.Color)new Color32(102, 125, 182, 255);
 					float onlyrandomval=Random.value;
@@ -413,7 +411,7 @@ public partial class gamestart : MonoBehaviour {
 				}
 				
 				if(ran==1){
-					mytext=mytag1[UnityEngine.Random.Range(0,mytag1.Length-1)];
+					mytext=mytag1[UnityEngine.Random.Range(0,mytag1.Length)];
 					backbt.onClick.AddListener(() =>
 					{
 						StartCoroutine (game2touch(1,clone3.name.Substring(2)));

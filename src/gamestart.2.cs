@@ -265,9 +265,9 @@ public partial class gamestart:MonoBehaviour{
             string str2 = str.Substring(0, 1);
             if (str2 == "[" || str2 == "@")
             {
-                if (str.Length > 9)
+                if (str.Length >= 9)
                 {
-                    // Commands between [macro and [endmacro are skipped entirely. The Length > 9
+                    // Commands between [macro and [endmacro are skipped entirely. The Length >= 9
                     // and > 6 checks keep Substring from throwing on short commands.
                     if (str.Substring(0, 9) == "[endmacro" || str.Substring(0, 9) == "@endmacro")
                     {
@@ -665,10 +665,9 @@ public partial class gamestart:MonoBehaviour{
                     }
                     return true;
                 }
-                // Checked after all exact names. It throws for a command name shorter than 3
-                // characters that matched nothing above. Any name starting with "cha" prints the
+                // Checked after all exact names. Any name starting with "cha" prints the
                 // character field named by the rest, for the current tempnum.
-                if (comname.Substring(0, 3)=="cha")
+                if (comname.StartsWith("cha"))
                 {
                     string text9 = sf["cha" + tf["tempnum"] + comname.Substring(3)];
 
@@ -691,15 +690,14 @@ public partial class gamestart:MonoBehaviour{
                     showch(text9);
                     return true;
                 }
-                // Throws for an unmatched name shorter than 4 characters. Uses the character
-                // numbered by sf["vnum"] instead of tf["tempnum"].
-                if (comname.Substring(0, 4) == "vcha")
+                // Uses the character numbered by sf["vnum"] instead of tf["tempnum"].
+                if (comname.StartsWith("vcha"))
                 {
                     string text9 = sf["cha" + sf["vnum"] + comname.Substring(4)];
                     showch(text9);
                     return true;
                 }
-                if (comname.Substring(0, 3) == "var")
+                if (comname.StartsWith("var"))
                 {
                     // Skips 4 characters, so a separator after "var" is expected, for example
                     // "var_x" reads sf["x"].

@@ -120,9 +120,10 @@ public partial class gamestart : MonoBehaviour
                     }
                 }
             }
+            // Cleared only by the call that ran the fade, so a skipped second call leaves the
+            // running fade's flag set.
+            tf["fw" + tag] = "0";//fadewhite结束
         }
-        // The flag is cleared on every path, including when no objects carry the tag.
-        tf["fw" + tag] = "0";//fadewhite结束
         if (func != string.Empty)
         {
             if (func == "readscript")
@@ -209,8 +210,8 @@ public partial class gamestart : MonoBehaviour
                     }
                 }
             }
+            tf["fb"+tag] = "0";//fadeblack结束
         }
-        tf["fb"+tag] = "0";//fadeblack结束
         if (func != string.Empty)
         {
             if (func == "readscript")

@@ -127,7 +127,7 @@ public partial class gamestart : MonoBehaviour
     }
     void showbgback(string name0, float x = 0f, float y = 0f)
     {
-        mylog("showbgback_" + name);
+        mylog("showbgback_" + name0);
         if (GameObject.Find("bg"))
         {
             GameObject.Destroy(GameObject.Find("bg"));

@@ -455,9 +455,14 @@ public partial class gamestart : MonoBehaviour {
     else if (mylanguage == "EN/")
     {
       // English text is cut at a space or one of the marks ".,-". The backward search starts at
-      // index length-122 and widens by one character on each pass, so the cut point moves earlier
-      // each time. The separator begins the next page.
+      // index length-num2-1, where num2 is length-122 and at least 0, and moves one character
+      // earlier on each pass until the page fits; with no mark after the first character the text
+      // is cut at the search start. The separator begins the next page.
       num2 = chtext.Length - 122;
+      if (num2 < 0)
+      {
+        num2 = 0;
+      }
     }
     while (cloneT.preferredHeight > cloneRT.rect.height)
     {
@@ -472,7 +477,11 @@ public partial class gamestart : MonoBehaviour {
       {
         string s0 = " .,-";
         char[] separator = s0.ToCharArray();
-        int num0 = chtext.LastIndexOfAny(separator, num2, num1);
+        int num0 = chtext.LastIndexOfAny(separator, chtext.Length - num2 - num1);
+        if (num0 < 1)
+        {
+          num0 = chtext.Length - num2 - num1;
+        }
         string s1 = chtext.Substring(0, num0);
         cuttext = chtext.Substring(num0);
         settext(cloneT, s1);

@@ -308,8 +308,7 @@ public partial class gamestart : MonoBehaviour {
 			mylog (www.text);
 			if (www.text.IndexOf ("html") != -1) {
 				showalert (af["wrongpw6"], string.Empty);
-			}
-			if (www.text == "13") {
+			} else if (www.text == "13") {
 				PlayerPrefs.SetString ("username", myusername);
 				PlayerPrefs.SetString ("pw", mypw);
 				_username = myusername;
@@ -389,8 +388,7 @@ public partial class gamestart : MonoBehaviour {
 			mylog (www.text);
 			if (www.text.IndexOf ("html") != -1) {
 				showalert (af["wrongpw6"], string.Empty);
-			}
-			if (www.text == "13") {
+			} else if (www.text == "13") {
 				PlayerPrefs.SetString ("username", myusername);
 				PlayerPrefs.SetString ("pw", mypw);
 				_username = myusername;

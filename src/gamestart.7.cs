@@ -296,9 +296,7 @@ public partial class gamestart : MonoBehaviour
 	
 	void creat4cha2()
 	{
-		// The name is placed into the JSON without escaping. A quote or backslash in it would
-		// break the body.
-		string jsonstr = "{\"heroine_name\":\""+sf["heroine_name"]+"\",\"la\":\""+mylanguage+"\"}";
+		string jsonstr = "{\"heroine_name\":"+JsonConvert.SerializeObject(sf["heroine_name"])+",\"la\":\""+mylanguage+"\"}";
 		StartCoroutine(getpost("creatcha.php", true, "creat4cha1", "creat4cha2", "error_to_start", string.Empty, jsonstr));
 	}
 	
@@ -602,8 +600,7 @@ void allclear()
 		
 		
 		string temp = "c"+tf["temp"];
-		// Substring(0,2) throws for ids shorter than two characters.
-		if (tf["temp"].Substring(0,2) == "fg")
+		if (tf["temp"].StartsWith("fg"))
 		{
 			temp = tf["temp"];
 		}

@@ -278,13 +278,17 @@ public partial class gamestart : MonoBehaviour
             playse1("page", "0", false);
             disuseitem();
         });
-        // Characters whose equit value is "2" have their button destroyed. The rest get a
-        // portrait, name, type and a handler that applies the pending item.
+        // Characters whose equit value is "2" have their button destroyed (once: a refresh of the
+        // same panel finds it gone). The rest get a portrait, name, type and a handler that
+        // applies the pending item.
         for (int i = 1; i <= _chanum; i++)
         {
             if (sf["cha" + i + "_equit"] == "2")
             {
-                Destroy(ui_choosefg.transform.Find("ui_mainbt" + i).gameObject);
+                if (ui_choosefg.transform.Find("ui_mainbt" + i))
+                {
+                    Destroy(ui_choosefg.transform.Find("ui_mainbt" + i).gameObject);
+                }
             }
             else
             {

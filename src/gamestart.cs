@@ -251,9 +251,9 @@ public partial class gamestart : MonoBehaviour {
 		string path = rooturl+name;
 		UnityWebRequest uwr = UnityWebRequestAssetBundle.GetAssetBundle(path);
 		yield return uwr.SendWebRequest();
-		// A failed download retries at once with no delay or limit, starting a new coroutine per
-		// failure.
+		// A failed download retries after a second, starting a new coroutine per failure.
 		if (uwr.isNetworkError || uwr.isHttpError) { 
+			yield return new WaitForSeconds(1f);
 			StartCoroutine(getbundle(name,bname));
 		} 
 		
@@ -659,13 +659,13 @@ public partial class gamestart : MonoBehaviour {
 			temp = rechanum(strtonum(sf["day"]))+"日";
 		}else if(mylanguage=="EN/"){
 			int dayint = strtonum(sf["day"]);
-			// Only 1, 2 and 3 get special suffixes, so 21 shows as "21th".
-			if(dayint==1){
-				temp = "1st";
-			}else if(dayint==2){
-				temp = "2nd";
-			}else if(dayint==3){
-				temp = "3rd";
+			// 1, 21 and 31 end in "st", 2 and 22 in "nd", 3 and 23 in "rd"; the rest in "th".
+			if(dayint%10==1&&dayint!=11){
+				temp = numtostr(dayint)+"st";
+			}else if(dayint%10==2&&dayint!=12){
+				temp = numtostr(dayint)+"nd";
+			}else if(dayint%10==3&&dayint!=13){
+				temp = numtostr(dayint)+"rd";
 			}else{
 				temp = numtostr(dayint)+"th";
 			}
@@ -712,7 +712,7 @@ public partial class gamestart : MonoBehaviour {
 				}else{
 					int tempnum1 = strtonum(mynumsr.Substring(i+1,1));
 					if(tempnum1!=0){
-						temp = nums[tempnum];
+						temp = nums[tempnum]+temp;
 					}
 				}
 			}else if(i==insum-3){
@@ -721,7 +721,7 @@ public partial class gamestart : MonoBehaviour {
 				}else{
 					int tempnum1 = strtonum(mynumsr.Substring(i+1,1));
 					if(tempnum1!=0){
-						temp = nums[tempnum];
+						temp = nums[tempnum]+temp;
 					}
 				}
 			}else if(i==insum-4){
@@ -730,7 +730,7 @@ public partial class gamestart : MonoBehaviour {
 				}else{
 					int tempnum1 = strtonum(mynumsr.Substring(i+1,1));
 					if(tempnum1!=0){
-						temp = nums[tempnum];
+						temp = nums[tempnum]+temp;
 					}
 				}
 			}else if(i==insum-5){
@@ -739,7 +739,7 @@ public partial class gamestart : MonoBehaviour {
 				}else{
 					int tempnum1 = strtonum(mynumsr.Substring(i+1,1));
 					if(tempnum1!=0){
-						temp = nums[tempnum];
+						temp = nums[tempnum]+temp;
 					}
 				}
 			}

@@ -72,7 +72,8 @@ namespace Game.Tests
         [Fact]
         public void BagShowsKeptBooksAndItemsUsesAnItemGoesBackAndRestarts()
         {
-            using var h = BootToMainScreen(s => { s.Remove("item1_4"); s["cha1_height"] = "-2"; });
+            // Character 3 has no button in the item picker, which is filled again after each use.
+            using var h = BootToMainScreen(s => { s.Remove("item1_4"); s["cha1_height"] = "-2"; s["cha3_equit"] = "2"; });
             h.Do("click ui_sys/Button2");
             Assert.Equal("2/5", Text("ui_item/ui_item_num"));
             Assert.Equal(new[] { "阿光", "小雪" }, Player.Find("ui_item/Image/scrollrect/content").GetComponentsInChildren<Button>().Select(b => b.GetComponentInChildren<Text>().text));
@@ -162,6 +163,22 @@ namespace Game.Tests
             h.Do("click ui_info/backbt");
             Assert.NotNull(Player.Find("ui_main"));
             h.NoErrors();
+        }
+
+        [Fact]
+        public void RecordsFillingWholePagesOpenOnTheNewestPageWithNoEmptyOne()
+        {
+            foreach (var count in new[] { 50, 100 })
+            {
+                using var h = BootToMainScreen(s => { for (int i = 51; i <= 100; i++) s["re" + i + "t"] = i <= count ? "紀錄" + i : ""; });
+                h.Do("click ui_sys/Button3");
+                h.Do("click ui_info/bt2");
+                Assert.Equal(50, Player.Find("ui_info/Image/scrollrect/content").transform.childCount);
+                Assert.NotNull(Player.Find("ui_infobt" + count));
+                Assert.Equal(count > 50, Player.Find("ui_info/Image1") != null);
+                Assert.Null(Player.Find("ui_infobtb" + (count / 50 + 1)));
+                h.NoErrors();
+            }
         }
 
         [Fact]

@@ -88,7 +88,8 @@ namespace Game.Tests
         [Fact]
         public void CharacterFigureNicknamesTipsAndTheWayBackToTheTitle()
         {
-            const string script = "*day\n[bg storage=bg1]\n[showfg storage=cha pos=c n=1]\n[showtalk]\n[showname name=cha n=2]\n[cnickname]拜見[hnickname]，也問候[cnickname1]。\n[p]\n嗯[p]\n"
+            // A macro is skipped up to its [endmacro]; an unknown short command ([cm]) is passed over.
+            const string script = "*day\n[macro name=page]\n[p]\n[endmacro]\n[bg storage=bg1]\n[cm]\n[showfg storage=cha pos=c n=1]\n[showtalk]\n[showname name=cha n=2]\n[cnickname]拜見[hnickname]，也問候[cnickname1]。\n[p]\n嗯[p]\n"
                 + "[tips num=1]\n[tips num=9]\n[movefg pos=c tar=l]\n[disfg pos=l]\n[select text1=a target1=*a text2=b target2=*b]\n*b\n[distalk]\n[disbg time=0.3]\n[showstart]\n[s]\n*a\n";
             using var h = Start(("endstart", "2"), ("event", script), ("cha1_chara", "12"), ("cha1friende1", "2"), ("heroine_name", "阿蘭"));
             var tree = h.Tree();
@@ -105,6 +106,24 @@ namespace Game.Tests
             Assert.Contains("ui_opg1", tree);
             Assert.DoesNotContain("ui_talk", tree);
             Assert.DoesNotContain("bgbg", tree);
+            h.NoErrors();
+        }
+
+        [Fact]
+        public void EnglishTextIsPagedAtTheLastSpaceThatFits()
+        {
+            const string text = "The spring came early to the old school on the hill, and the teacher walked up the stone steps with a small bag in one hand.";
+            var prefs = Path.GetTempFileName();
+            File.WriteAllText(prefs, "{\"mylanguage\":\"EN/\"}");
+            using var h = new Harness(("UNITY_PREFS", prefs));
+            h.Server.Save["endstart"] = "2";
+            h.Server.Save["event"] = "*day\n[showtalk]\n" + text + "[p]\n[s]\n";
+            h.Boot();
+            h.Do("click ui_opg1/opbt0/Button");
+            Assert.Equal(text[..94], Harness.Text("ui_talk/image/Text0"));
+            h.Do("click screentouch");
+            Assert.Equal(text[94..], Harness.Text("ui_talk/image/Text0"));
+            File.Delete(prefs);
             h.NoErrors();
         }
 

@@ -72,9 +72,9 @@ public class FaceSwapper : MonoBehaviour
 			float w = 933f;
 			float width = clone0.GetComponent<SpriteRenderer>().sprite.rect.width;
 			float height = clone0.GetComponent<SpriteRenderer>().sprite.rect.height;
-			float pi = h / 2;
+			float halfh = h / 2;
 			float x = -(w / 2 - picx[i] - width / 2)/100;
-			float y = (pi - picy[i] - height / 2)/100;
+			float y = (halfh - picy[i] - height / 2)/100;
 			// Each later entry gets a lower z, so the stacking follows the array order.
 			float z = picz[i];
 
@@ -275,8 +275,8 @@ public class FaceSwapper : MonoBehaviour
         mTexture.Apply();
         mTexture.name = "mm";
 
-        byte[] btye1 = mTexture.EncodeToPNG();
-        File.WriteAllBytes(Application.dataPath + path, btye1);
+        byte[] bytes = mTexture.EncodeToPNG();
+        File.WriteAllBytes(Application.dataPath + path, bytes);
 
         RenderTexture.active = old_rt;
         return mTexture;

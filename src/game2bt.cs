@@ -22,15 +22,15 @@ public class game2bt : MonoBehaviour
     public void cp()
     {
         Animator an = GetComponent<Animator>();
-        int face = 1;
+        int posenum = 1;
         // The parent name needs at least 3 characters, or Substring throws.
         if (transform.parent.name.Substring(0,3) == "bt0")
         {
             // The cast yields 1 to 4, and 5 only if exactly 5f is drawn.
-            face = (int)Random.Range(1f, 5f);
+            posenum = (int)Random.Range(1f, 5f);
         }
 
-        an.SetInteger("posenum", face);
+        an.SetInteger("posenum", posenum);
     }
 
     void Update()

@@ -484,7 +484,7 @@ public partial class gamestart : MonoBehaviour
             {
                 clone.transform.localPosition = new Vector3(-16, y, -1);
                 x = clone.transform.localPosition.x;
-                float yy;
+                float x2;
                 var tx = Time.deltaTime / time * nx;
                 var tt = (int)(time / Time.deltaTime);
                 for (var k = 0; k < tt; k++)
@@ -495,8 +495,8 @@ public partial class gamestart : MonoBehaviour
                         clone.transform.localPosition = new Vector3(dx, y, -1);
                         if (clone2 != null)
                         {
-                            yy = clone2.transform.localPosition.x + Time.deltaTime / time * rx;
-                            clone2.transform.localPosition = new Vector3(yy, clone2.transform.localPosition.y, -1);
+                            x2 = clone2.transform.localPosition.x + Time.deltaTime / time * rx;
+                            clone2.transform.localPosition = new Vector3(x2, clone2.transform.localPosition.y, -1);
                         }
                         yield return null;
                     }
@@ -521,7 +521,7 @@ public partial class gamestart : MonoBehaviour
                 clone.transform.localPosition = new Vector3(16, y, -1);
                 var time = 0.8f;
                 var nx = rx - 16;
-                float yy;
+                float x2;
                 x = clone.transform.localPosition.x;
                 while (clone && clone.transform.localPosition.x > x + nx)
                 {
@@ -529,8 +529,8 @@ public partial class gamestart : MonoBehaviour
                     clone.transform.localPosition = new Vector3(dx, y, -1);
                     if (clone2 != null)
                     {
-                        yy = clone2.transform.localPosition.x + Time.deltaTime / time * -rx;
-                        clone2.transform.localPosition = new Vector3(yy, clone2.transform.localPosition.y, -1);
+                        x2 = clone2.transform.localPosition.x + Time.deltaTime / time * -rx;
+                        clone2.transform.localPosition = new Vector3(x2, clone2.transform.localPosition.y, -1);
                     }
                     yield return null;
                 }
@@ -579,8 +579,8 @@ public partial class gamestart : MonoBehaviour
                     }
                     if (GameObject.Find("fg_l"))
                     {
-                        var x = GameObject.Find("fg_l").transform;
-                        x.localPosition = new Vector3(x.localPosition.x, x.localPosition.y, 2);
+                        var trans = GameObject.Find("fg_l").transform;
+                        trans.localPosition = new Vector3(trans.localPosition.x, trans.localPosition.y, 2);
                     }
                     if (GameObject.Find("fg_r"))
                     {

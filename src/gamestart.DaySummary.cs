@@ -315,14 +315,14 @@ public partial class gamestart : MonoBehaviour
         for (int i = 1; i <= 3; i++)
         {
             GameObject clone2 = clone.transform.Find("ui_mainbt" + i).gameObject;
-            bool tf1 = false;
+            bool inlist = false;
             for (int j = 0; j < recoarr.Length; j++) {
                 if (recoarr[j] == numtostr(i)) {
-                    tf1 = true;
+                    inlist = true;
                     break;
                 }
             }
-            if (!tf1) {
+            if (!inlist) {
                 // Destroyed cards are looked up by name later, so clickreco, enterrecokeep and
                 // disshopend all check Find() before reading them.
                 Destroy(clone2);
@@ -333,8 +333,8 @@ public partial class gamestart : MonoBehaviour
             // Maps the character's height onto a vertical offset for the portrait inside its mask.
             // For example, height "1.2" gives -(54 + 121 * (-2.4 / 1.5)), which is about 139.6, so
             // taller characters sit higher.
-            float x = -(54 + 121 * ((-strtonumf(sf["cha" + i + "_height"]) - 1.2f) / 1.5f));
-            cloneTR.anchoredPosition = new Vector2(4, x);
+            float ty = -(54 + 121 * ((-strtonumf(sf["cha" + i + "_height"]) - 1.2f) / 1.5f));
+            cloneTR.anchoredPosition = new Vector2(4, ty);
             clone2.transform.Find("mask/Image").GetComponent<Image>().SetNativeSize();
             clone2.transform.Find("mask/Image").GetComponent<RectTransform>().localScale = new Vector3(1.3f, 1.3f, 1);
             settext(clone2.transform.Find("Text1").gameObject.GetComponent<Text>(), sf["cha" + i + "_name"]);
@@ -351,9 +351,9 @@ public partial class gamestart : MonoBehaviour
 
         StartCoroutine(FadeIn(clone, 0.3f));
     }
-    void clickreco(string names) {
+    void clickreco(string btname) {
         GameObject clone = GameObject.Find("ui_recokeep");
-        GameObject clone2 = clone.transform.Find(names).gameObject;
+        GameObject clone2 = clone.transform.Find(btname).gameObject;
         int tempnum = 0;//temp keepnum
         for (int i = 1; i <= 3; i++) {
             // Counts the portraits whose check image is currently on. Those are picks made in this
@@ -369,7 +369,7 @@ public partial class gamestart : MonoBehaviour
         // is allowed.
         if (!clone2.transform.Find("Image").gameObject.active)
         {
-            bool tf2 = false;
+            bool canpick = false;
             string nums = sf["item3_3"];
             if (nums == string.Empty)
             {
@@ -380,9 +380,9 @@ public partial class gamestart : MonoBehaviour
             int max = strtonum(sf["keepbox"]);
             if (keepnum <= max && num > 0)
             {
-                tf2 = true;
+                canpick = true;
             }
-            if (tf2)
+            if (canpick)
             {
                 clone2.transform.Find("Image").gameObject.SetActive(true);
                 num--;

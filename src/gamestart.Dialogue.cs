@@ -337,18 +337,18 @@ public partial class gamestart : MonoBehaviour {
     }
     if (ui_face)
     {
-      GameObject faceimg = Instantiate(myload("fg/ui_faceimg", typeof(GameObject))) as GameObject;
-      GameObject spine = ui_face.transform.Find("spine/neck/face").gameObject;
-      faceimg.transform.SetParent(spine.transform);
+      GameObject tempface = Instantiate(myload("fg/ui_faceimg", typeof(GameObject))) as GameObject;
+      GameObject face0 = ui_face.transform.Find("spine/neck/face").gameObject;
+      tempface.transform.SetParent(face0.transform);
       Resources.UnloadUnusedAssets();
       // The slight negative z draws the new face in front of the old one while it fades in.
       // clearface0 then removes the old face and takes over its name and position.
-      faceimg.transform.localPosition = new Vector3(0, 0, -0.01f);
-      faceimg.transform.localScale = new Vector3(1f, 1f, 1f);
-      faceimg.transform.localRotation = Quaternion.identity;
-      faceimg.GetComponent<SpriteRenderer>().sprite = myload("fg/face_c13_face" + facenum, typeof(Sprite)) as Sprite;
-      faceimg.name = "tempface";
-      StartCoroutine(this.spriteFadeIn(faceimg, 0.3f, "clearface0"));
+      tempface.transform.localPosition = new Vector3(0, 0, -0.01f);
+      tempface.transform.localScale = new Vector3(1f, 1f, 1f);
+      tempface.transform.localRotation = Quaternion.identity;
+      tempface.GetComponent<SpriteRenderer>().sprite = myload("fg/face_c13_face" + facenum, typeof(Sprite)) as Sprite;
+      tempface.name = "tempface";
+      StartCoroutine(this.spriteFadeIn(tempface, 0.3f, "clearface0"));
     }
     yield return null;
   }
@@ -361,9 +361,9 @@ public partial class gamestart : MonoBehaviour {
     {
       return;
     }
-    GameObject spine = ui_face.transform.Find("spine/neck/face").gameObject;
-    Destroy(spine.transform.Find("faceimg").gameObject);
-    GameObject tempface = spine.transform.Find("tempface").gameObject;
+    GameObject face0 = ui_face.transform.Find("spine/neck/face").gameObject;
+    Destroy(face0.transform.Find("faceimg").gameObject);
+    GameObject tempface = face0.transform.Find("tempface").gameObject;
     tempface.name = "faceimg";
     tempface.transform.localPosition = new Vector3(0, 0, 0);
   }

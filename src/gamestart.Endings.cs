@@ -48,7 +48,7 @@ public partial class gamestart : MonoBehaviour
 
         // Collects the positions of the placeholder images, in character order. The second loop
         // uses the same test, so it takes back exactly as many positions as were added here.
-        List<Vector2> endgo = new List<Vector2>();
+        List<Vector2> slotpos = new List<Vector2>();
         for (int i = 1; i <= 3; i++)
         {
             if (sf["cha" + i + "_end"] == "1" || sf["cha" + i + "_end"] == "2" || sf["cha" + i + "_end"] == "3")
@@ -60,13 +60,13 @@ public partial class gamestart : MonoBehaviour
                 // The character's ending value ("1" to "3") picks the Text row, and its "_endr"
                 // value picks the Image inside that row. Both children must exist in the prefab,
                 // or Find returns null and the next line throws.
-                Transform Text = endrank.transform.Find("Text" + sf["cha" + i + "_end"]);
+                Transform textrow = endrank.transform.Find("Text" + sf["cha" + i + "_end"]);
                 string oimage = "Image" + sf["cha" + i + "_endr"];
-                Transform T = Text.Find(oimage);
-                endgo.Add(T.gameObject.GetComponent<RectTransform>().localPosition);
+                Transform placeholder = textrow.Find(oimage);
+                slotpos.Add(placeholder.gameObject.GetComponent<RectTransform>().localPosition);
                 // The placeholder is removed once its position is saved, and the name text takes
                 // its place.
-                Destroy(T.gameObject);
+                Destroy(placeholder.gameObject);
             }
 
         }
@@ -77,17 +77,17 @@ public partial class gamestart : MonoBehaviour
         {
             if (sf["cha" + i + "_end"] == "1" || sf["cha" + i + "_end"] == "2" || sf["cha" + i + "_end"] == "3")
             {
-                Transform Text = endrank.transform.Find("Text" + sf["cha" + i + "_end"]);
+                Transform textrow = endrank.transform.Find("Text" + sf["cha" + i + "_end"]);
                 GameObject newt = (GameObject)Instantiate(myload("ui/ui_endrankt", typeof(GameObject)));
-                newt.transform.SetParent(Text);
+                newt.transform.SetParent(textrow);
                 newt.name = "ui_text" + i;
                 settext(newt.GetComponent<Text>(), sf["cha" + i + "_name"]);
                 endrank1 = newt.GetComponent<RectTransform>();
                 endrank1.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                 // Taking the first entry and removing it keeps each name at the slot that belonged
                 // to the same character in the first loop.
-                endrank1.localPosition = endgo[0];
-                endgo.RemoveAt(0);
+                endrank1.localPosition = slotpos[0];
+                slotpos.RemoveAt(0);
             }
 
             if (sf["cha" + i + "_end"] == "1")
@@ -174,25 +174,25 @@ public partial class gamestart : MonoBehaviour
 
         for (int i = 1; i <= 3; i++)
         {
-            GameObject newendcha = endchaob.transform.Find("ui_mainbt" + i).gameObject;
-            bool del = false;
+            GameObject chabt = endchaob.transform.Find("ui_mainbt" + i).gameObject;
+            bool inlist = false;
             for (int j = 0; j < lovenum.Length; j++)
             {
                 if (lovenum[j] == numtostr(i))
                 {
-                    del = true;
+                    inlist = true;
                     break;
                 }
 
             }
-            if (!del)
+            if (!inlist)
             {
-                Destroy(newendcha);
+                Destroy(chabt);
             }
             else
             {
-                newendcha.transform.Find("mask/Image").GetComponent<Image>().sprite = getchas("cha" + i);
-                RectTransform rimage = newendcha.transform.Find("mask/Image").GetComponent<RectTransform>();
+                chabt.transform.Find("mask/Image").GetComponent<Image>().sprite = getchas("cha" + i);
+                RectTransform rimage = chabt.transform.Find("mask/Image").GetComponent<RectTransform>();
                 // Maps the character's height value to a vertical offset. A height of "-1.2" gives
                 // -54 and "-2.7" gives -(54 + 121 * 1) = -175, so taller values move the portrait
                 // further down.
@@ -200,20 +200,20 @@ public partial class gamestart : MonoBehaviour
                 rimage.anchoredPosition = new Vector2(4.0f, ty);
                 // SetNativeSize runs after the sprite swap so the size fits the new picture, and
                 // the 1.3 scale is applied on top of that native size.
-                newendcha.transform.Find("mask/Image").GetComponent<Image>().SetNativeSize();
-                newendcha.transform.Find("mask/Image").GetComponent<RectTransform>().localScale = new Vector3(1.3f, 1.3f, 1.0f);
+                chabt.transform.Find("mask/Image").GetComponent<Image>().SetNativeSize();
+                chabt.transform.Find("mask/Image").GetComponent<RectTransform>().localScale = new Vector3(1.3f, 1.3f, 1.0f);
 
-                settext(newendcha.transform.Find("Text1").gameObject.GetComponent<Text>(), sf["cha" + i + "_name"]);
-                settext(newendcha.transform.Find("Text2").gameObject.GetComponent<Text>(), af["type" + sf["cha" + i + "_type"]]);
+                settext(chabt.transform.Find("Text1").gameObject.GetComponent<Text>(), sf["cha" + i + "_name"]);
+                settext(chabt.transform.Find("Text2").gameObject.GetComponent<Text>(), af["type" + sf["cha" + i + "_type"]]);
 
-                bt = newendcha.GetComponent<Button>();
+                bt = chabt.GetComponent<Button>();
                 bt.onClick.RemoveAllListeners();
                 bt.onClick.AddListener(() =>
                 {
                     playse1("page", "0");
                     // "ui_mainbt" is 9 characters, so the button named "ui_mainbt2" passes "2".
                     // The number therefore has to be the only thing after the prefix.
-                    endcha(newendcha.name.Substring(9));
+                    endcha(chabt.name.Substring(9));
                 });
             }
         }

@@ -141,13 +141,13 @@ public partial class gamestart : MonoBehaviour
         rect.offsetMin = new Vector2(0, 0);
         rect.offsetMax = new Vector2(0, 0);
         currobj.name = "ui_gametutor";
-        float hxx = 1;
+        float scaley = 1;
         // Wide screens of 2:1 or more get a vertically squashed panel so it fits.
         if (Camera.main.aspect >= 2)
         {
-            hxx = 0.74f;
+            scaley = 0.74f;
         }
-        currobj.transform.Find("Image").localScale = new Vector3(1, hxx, 1);
+        currobj.transform.Find("Image").localScale = new Vector3(1, scaley, 1);
         settext(currobj.transform.Find("Image1/Text").gameObject.GetComponent<Text>(), string.Empty);
         // t1 steps through tutorial pages 0 to 6. Each page hides the previous tip and shows its
         // own.
@@ -281,12 +281,12 @@ public partial class gamestart : MonoBehaviour
         rect.offsetMin = new Vector2(0, 0);
         rect.offsetMax = new Vector2(0, 0);
         currobj.name = "ui_game1";
-        float hxx = 1;
+        float scaley = 1;
         if (Camera.main.aspect >= 2)
         {
-            hxx = 0.9f;
+            scaley = 0.9f;
         }
-        currobj.transform.Find("bg").localScale = new Vector3(1, hxx, 1);
+        currobj.transform.Find("bg").localScale = new Vector3(1, scaley, 1);
         GameObject bg = currobj.transform.Find("bg/mask1/bg2").gameObject;
         rect = bg.GetComponent<RectTransform>();
         // n already holds the 3+3 padding rows. Example: 10 rows from save data gives n = 16, so
@@ -302,15 +302,15 @@ public partial class gamestart : MonoBehaviour
         rect.anchoredPosition = new Vector3(-1563, -8, 0);
 
         //按钮
-        Button backBt = currobj.transform.Find("Button").gameObject.GetComponent<Button>();
-        backBt.onClick.RemoveAllListeners();
-        backBt.onClick.AddListener(delegate{
+        Button bt = currobj.transform.Find("Button").gameObject.GetComponent<Button>();
+        bt.onClick.RemoveAllListeners();
+        bt.onClick.AddListener(delegate{
             skipgame1();
         });
 
-        backBt = currobj.transform.Find("Button0").gameObject.GetComponent<Button>();
-        backBt.onClick.RemoveAllListeners();
-        backBt.onClick.AddListener(delegate{
+        bt = currobj.transform.Find("Button0").gameObject.GetComponent<Button>();
+        bt.onClick.RemoveAllListeners();
+        bt.onClick.AddListener(delegate{
             touch0();
         });
 
@@ -352,7 +352,7 @@ public partial class gamestart : MonoBehaviour
             dx = (-1563 + rect.sizeDelta.x) - 166;
         }
         game1ontouch = 1;
-        bool yyy = true;
+        bool cancheck = true;
         // noskip going false (skip button) ends the loop at once. For state 1 this jumps straight
         // to game over at 419 instead of starting the play pass.
         while (dx > rect.anchoredPosition.x && noskip)
@@ -372,11 +372,11 @@ public partial class gamestart : MonoBehaviour
                 RectTransform rect1 = bg1.GetComponent<RectTransform>();
                 rect1.sizeDelta = new Vector2(rect1.sizeDelta.x + width, rect1.sizeDelta.y);
             }
-            // The hit window for each 66-unit cell is decided once, when px passes 38. yyy keeps
+            // The hit window for each 66-unit cell is decided once, when px passes 38. cancheck keeps
             // the check from firing again until the next cell starts at 380.
-            if (px >= 38 && yyy)
+            if (px >= 38 && cancheck)
             {
-                yyy = false;
+                cancheck = false;
                 if (state == 0)
                 {
                     // Maps the strip's x position to a row index. The strip starts at -697 and one
@@ -422,7 +422,7 @@ public partial class gamestart : MonoBehaviour
             }
             if (px >= 66)
             {
-                yyy = true;
+                cancheck = true;
                 px -= 66;
                 // Builds lines + 9 cells in total. The first 3 and everything from 3 + lines on
                 // are blank: their Image child is destroyed.
@@ -643,13 +643,13 @@ public partial class gamestart : MonoBehaviour
     {
         // Grades by thirds of the maximum. Example: max = 30 gives grade 0 below 10, 1 below 20, 2
         // below 30, and 3 at 30 or more.
-        float huo = max / 3f;
-        float huo1 = huo * 2;
-        if (num < huo)
+        float third = max / 3f;
+        float twothirds = third * 2;
+        if (num < third)
         {
             return 0;
         }
-        else if (num < huo1)
+        else if (num < twothirds)
         {
             return 1;
         }

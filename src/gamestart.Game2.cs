@@ -51,12 +51,12 @@ public partial class gamestart : MonoBehaviour {
 		
 		
 		//item rank
-		GameObject thatsList = recordclone.transform.Find ("Image/scrollrect/content").gameObject;
+		GameObject content = recordclone.transform.Find ("Image/scrollrect/content").gameObject;
 		
 		// Clears any leftover rank buttons so reopening the panel never stacks duplicates. Destroy
 		// is deferred to the end of the frame, so childCount does not shrink while this loop runs.
-		for (int j = 0; j < thatsList.transform.childCount; j++) {
-			Destroy (thatsList.transform.GetChild (j).gameObject);
+		for (int j = 0; j < content.transform.childCount; j++) {
+			Destroy (content.transform.GetChild (j).gameObject);
 		}
 		
 		// Ranks are listed from 9 down to 0, and only ranks whose stored count is at least 1
@@ -67,7 +67,7 @@ public partial class gamestart : MonoBehaviour {
 					continue;
 				}
 				GameObject clone = (GameObject)Instantiate (myload("ui/ui_selectrank_bt", typeof(GameObject)));
-				clone.transform.SetParent(thatsList.transform);
+				clone.transform.SetParent(content.transform);
 				// The rank index is kept in the name, because the click handler reads it back with
 				// Substring(9), which skips the 9 characters of "ui_itembt". Renaming the prefix
 				// would break that lookup.
@@ -156,13 +156,13 @@ public partial class gamestart : MonoBehaviour {
 		rectTransform.offsetMax = new Vector2(0,0);
 		recordclone.name = "ui_gametutor";
 		
-		float myaspect=1f;
+		float scaley=1f;
 		// On screens with an aspect ratio of 2 or wider, the tutorial image is squashed vertically
 		// to 0.74 so it still fits.
 		if(Camera.main.aspect>=2f){
-			myaspect=0.74f;
+			scaley=0.74f;
 		}
-		recordclone.transform.Find("Image").localScale=new Vector3(1f,myaspect,1f);
+		recordclone.transform.Find("Image").localScale=new Vector3(1f,scaley,1f);
 		
 		
 		settext(recordclone.transform.Find("Image1/Text").gameObject.GetComponent<Text>(),string.Empty);

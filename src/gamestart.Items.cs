@@ -17,9 +17,9 @@ public partial class gamestart : MonoBehaviour
     IEnumerator showitem2()
     {
         mylog("showitem2");
-        GameObject thef = GameObject.Find("ui_item");
-        thef.transform.Find("ui_item_num").gameObject.SetActive(false);
-        GameObject content1 = thef.transform.Find("Image/scrollrect/content").gameObject;
+        GameObject uiitem = GameObject.Find("ui_item");
+        uiitem.transform.Find("ui_item_num").gameObject.SetActive(false);
+        GameObject content1 = uiitem.transform.Find("Image/scrollrect/content").gameObject;
         // A GridLayoutGroup and a VerticalLayoutGroup cannot sit on the same object. The grid is
         // destroyed and one frame is yielded so the removal takes effect before the vertical group
         // is added.
@@ -36,37 +36,37 @@ public partial class gamestart : MonoBehaviour
             vg.childControlHeight = false;
             vg.spacing = 10;
         }
-        settext(thef.transform.Find("bt1").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt2"]);
-        settext(thef.transform.Find("bt2").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt1"]);
-        settext(thef.transform.Find("bt3").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt3"]);
-        settext(thef.transform.Find("backbt").Find("Text").gameObject.GetComponent<Text>(), af["ui_back"]);
-        thef.transform.Find("bt1").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-210, -165);//相簿
-        thef.transform.Find("bt2").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-495, -153);//道具
-        thef.transform.Find("bt3").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(75, -153);//讀檔
-        Button thef1 = thef.transform.Find("bt2").gameObject.GetComponent<Button>();
-        thef1.onClick.RemoveAllListeners();
-        thef1.onClick.AddListener(() =>
+        settext(uiitem.transform.Find("bt1").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt2"]);
+        settext(uiitem.transform.Find("bt2").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt1"]);
+        settext(uiitem.transform.Find("bt3").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt3"]);
+        settext(uiitem.transform.Find("backbt").Find("Text").gameObject.GetComponent<Text>(), af["ui_back"]);
+        uiitem.transform.Find("bt1").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-210, -165);//相簿
+        uiitem.transform.Find("bt2").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-495, -153);//道具
+        uiitem.transform.Find("bt3").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(75, -153);//讀檔
+        Button mybt = uiitem.transform.Find("bt2").gameObject.GetComponent<Button>();
+        mybt.onClick.RemoveAllListeners();
+        mybt.onClick.AddListener(() =>
         {
             playse1("page", "0", false);
             StartCoroutine(showitem1());
         });
-        thef1 = thef.transform.Find("bt3").gameObject.GetComponent<Button>();
-        thef1.onClick.RemoveAllListeners();
-        thef1.onClick.AddListener(() =>
+        mybt = uiitem.transform.Find("bt3").gameObject.GetComponent<Button>();
+        mybt.onClick.RemoveAllListeners();
+        mybt.onClick.AddListener(() =>
         {
             playse1("page", "0", false);
             StartCoroutine(showitem3());
         });
-        thef1 = thef.transform.Find("backbt").gameObject.GetComponent<Button>();
-        thef1.onClick.RemoveAllListeners();
-        thef1.onClick.AddListener(() =>
+        mybt = uiitem.transform.Find("backbt").gameObject.GetComponent<Button>();
+        mybt.onClick.RemoveAllListeners();
+        mybt.onClick.AddListener(() =>
         {
             playse1("page", "0", false);
             disitem();
         });
 
         //清理物件
-        GameObject content = thef.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
+        GameObject content = uiitem.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
         // Destroy is deferred to the end of the frame, so childCount and GetChild(i) stay stable
         // while this loop runs and every existing entry is removed.
         for (int i = 0; i < content.transform.childCount; i++)
@@ -75,8 +75,8 @@ public partial class gamestart : MonoBehaviour
         }
 
         //生成成就書
-        var allmemory = strtonum(af["bookcount"]);
-        for (int i = 1; i <= allmemory; i++)
+        var count = strtonum(af["bookcount"]);
+        for (int i = 1; i <= count; i++)
         {
             if (sf["item2_" + i] == "1")
             {
@@ -98,9 +98,9 @@ public partial class gamestart : MonoBehaviour
     IEnumerator showitem3()
     {
         mylog("showitem3");
-        GameObject thef = GameObject.Find("ui_item");
-        thef.transform.Find("ui_item_num").gameObject.SetActive(false);
-        GameObject content1 = thef.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
+        GameObject uiitem = GameObject.Find("ui_item");
+        uiitem.transform.Find("ui_item_num").gameObject.SetActive(false);
+        GameObject content1 = uiitem.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
         // Same layout swap as in showitem2. The yield lets the grid's Destroy finish before
         // AddComponent runs.
         if (content1.GetComponent<GridLayoutGroup>())
@@ -116,36 +116,36 @@ public partial class gamestart : MonoBehaviour
             vg.childControlHeight = false;
             vg.spacing = 10;
         }
-        settext(thef.transform.Find("bt1").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt3"]);
-        settext(thef.transform.Find("bt2").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt2"]);
-        settext(thef.transform.Find("bt3").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt1"]);
-        settext(thef.transform.Find("backbt").Find("Text").gameObject.GetComponent<Text>(), af["ui_back"]);
-        thef.transform.Find("bt1").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(75, -165);//读档
-        thef.transform.Find("bt2").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-210, -153);//相簿
-        thef.transform.Find("bt3").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-495, -153);//道具
-        Button thef1 = thef.transform.Find("bt2").gameObject.GetComponent<Button>();
-        thef1.onClick.RemoveAllListeners();
-        thef1.onClick.AddListener(() =>
+        settext(uiitem.transform.Find("bt1").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt3"]);
+        settext(uiitem.transform.Find("bt2").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt2"]);
+        settext(uiitem.transform.Find("bt3").Find("Text").gameObject.GetComponent<Text>(), af["ui_itembt1"]);
+        settext(uiitem.transform.Find("backbt").Find("Text").gameObject.GetComponent<Text>(), af["ui_back"]);
+        uiitem.transform.Find("bt1").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(75, -165);//读档
+        uiitem.transform.Find("bt2").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-210, -153);//相簿
+        uiitem.transform.Find("bt3").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-495, -153);//道具
+        Button mybt = uiitem.transform.Find("bt2").gameObject.GetComponent<Button>();
+        mybt.onClick.RemoveAllListeners();
+        mybt.onClick.AddListener(() =>
         {
             playse1("page", "0", false);
             StartCoroutine(showitem2());
         });
-        thef1 = thef.transform.Find("bt3").gameObject.GetComponent<Button>();
-        thef1.onClick.RemoveAllListeners();
-        thef1.onClick.AddListener(() =>
+        mybt = uiitem.transform.Find("bt3").gameObject.GetComponent<Button>();
+        mybt.onClick.RemoveAllListeners();
+        mybt.onClick.AddListener(() =>
         {
             playse1("page", "0", false);
             StartCoroutine(showitem1());
         });
-        thef1 = thef.transform.Find("backbt").gameObject.GetComponent<Button>();
-        thef1.onClick.RemoveAllListeners();
-        thef1.onClick.AddListener(() =>
+        mybt = uiitem.transform.Find("backbt").gameObject.GetComponent<Button>();
+        mybt.onClick.RemoveAllListeners();
+        mybt.onClick.AddListener(() =>
         {
             playse1("page", "0", false);
             disitem();
         });
 
-        GameObject content = thef.transform.Find("Image/scrollrect/content").gameObject;
+        GameObject content = uiitem.transform.Find("Image/scrollrect/content").gameObject;
         //清理物件
         for (int i = 0; i < content.transform.childCount; i++)
         {
@@ -153,8 +153,8 @@ public partial class gamestart : MonoBehaviour
         }
 
         //生成道具
-        var allmemory = strtonum(af["itemcount"]);
-        for (int i = 1; i <= allmemory; i++)
+        var count = strtonum(af["itemcount"]);
+        for (int i = 1; i <= count; i++)
         {
             // The empty check comes first, so strtonum is only asked to parse stored values that
             // are present.
@@ -197,8 +197,8 @@ public partial class gamestart : MonoBehaviour
                 }
             }
         }
-        allmemory = strtonum(af["coincount"]);
-        for (int i = 1; i <= allmemory; i++)
+        count = strtonum(af["coincount"]);
+        for (int i = 1; i <= count; i++)
         {
             if (sf["coin" + i] != string.Empty && strtonum(sf["coin" + i]) > 0)
             {
@@ -225,23 +225,23 @@ public partial class gamestart : MonoBehaviour
             // The item panel slides off screen instead of being destroyed, so disuseitem can slide
             // it back.
             StartCoroutine(FadeMove(GameObject.Find("ui_item"), 0.5f, string.Empty, -2000, 0));
-            GameObject prefab = Instantiate(myload("ui/ui_choosefg", typeof(GameObject))) as GameObject;
-            prefab.transform.SetParent(myui.transform);
+            GameObject clone = Instantiate(myload("ui/ui_choosefg", typeof(GameObject))) as GameObject;
+            clone.transform.SetParent(myui.transform);
             Resources.UnloadUnusedAssets();
-            RectTransform trans2 = prefab.GetComponent<RectTransform>();
+            RectTransform trans2 = clone.GetComponent<RectTransform>();
             trans2.localScale = new Vector3(1, 1, 1);
             trans2.localPosition = new Vector3(0, 0, 0);
             trans2.offsetMin = new Vector2(0, 0);
             trans2.offsetMax = new Vector2(0, 0);
-            prefab.name = "ui_choosefg";
+            clone.name = "ui_choosefg";
             showchoosefg(num);
-            StartCoroutine(FadeIn(prefab, 0.3f, string.Empty, 0, 0, false));
+            StartCoroutine(FadeIn(clone, 0.3f, string.Empty, 0, 0, false));
         }
         if (num == "12")//刷新
         {
-            GameObject thef = GameObject.Find("ui_item");
+            GameObject uiitem = GameObject.Find("ui_item");
             // Hides the highlight that was switched on when the item 12 button was clicked.
-            thef.transform.Find("Image/scrollrect/content/ui_itembt" + num + "/Image").gameObject.SetActive(false);
+            uiitem.transform.Find("Image/scrollrect/content/ui_itembt" + num + "/Image").gameObject.SetActive(false);
             showchoose(af["ui_restart"], "restart", string.Empty, true);
         }
     }
@@ -297,8 +297,8 @@ public partial class gamestart : MonoBehaviour
                 // Maps the stored height value onto the portrait's vertical offset inside its
                 // mask. For example, a height of -2.7 gives -(54 + 121 * (2.7 - 1.2) / 1.5) =
                 // -175, and a height of -1.2 gives -54.
-                float rectheight = -(54 + 121 * (((-strtonumf(sf["cha" + i + "_height"])) - 1.2f) / 1.5f));
-                rect1.anchoredPosition = new Vector2(4, rectheight);
+                float y = -(54 + 121 * (((-strtonumf(sf["cha" + i + "_height"])) - 1.2f) / 1.5f));
+                rect1.anchoredPosition = new Vector2(4, y);
                 ui_choosefg.transform.Find("ui_mainbt" + i + "/mask/Image").GetComponent<Image>().SetNativeSize();
                 ui_choosefg.transform.Find("ui_mainbt" + i + "/mask/Image").GetComponent<RectTransform>().localScale = new Vector3(1.3f, 1.3f, 1);
                 settext(ui_choosefg.transform.Find("ui_mainbt" + i + "/Text1").gameObject.GetComponent<Text>(), sf["cha" + i + "_name"]);
@@ -446,17 +446,17 @@ public partial class gamestart : MonoBehaviour
         mylog("showinfo");
         StartCoroutine(FadeOut(GameObject.Find("ui_main"), 0.3f, string.Empty, 0, 0, true, null));
         StartCoroutine(FadeOut(GameObject.Find("ui_sys"), 0.3f, string.Empty, 361, 0, true, null));
-        GameObject prefab = Instantiate(myload("ui/ui_info", typeof(GameObject))) as GameObject;
-        prefab.transform.SetParent(myui.transform);
+        GameObject clone = Instantiate(myload("ui/ui_info", typeof(GameObject))) as GameObject;
+        clone.transform.SetParent(myui.transform);
         Resources.UnloadUnusedAssets();
-        RectTransform trans2 = prefab.GetComponent<RectTransform>();
+        RectTransform trans2 = clone.GetComponent<RectTransform>();
         trans2.localScale = new Vector3(1, 1, 1);
         trans2.localPosition = new Vector3(0, 0, 0);
         trans2.offsetMin = new Vector2(0, 0);
         trans2.offsetMax = new Vector2(0, 0);
-        prefab.name = "ui_info";
+        clone.name = "ui_info";
         showinfo1();
-        StartCoroutine(FadeIn(prefab, 0.3f, string.Empty, 0, 0, false));
+        StartCoroutine(FadeIn(clone, 0.3f, string.Empty, 0, 0, false));
     }
 
     void showinfo1()

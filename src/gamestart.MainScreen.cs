@@ -386,16 +386,16 @@ public partial class gamestart : MonoBehaviour {
     private IEnumerator showitem1() {
         mylog("showitem1");
         GameObject uiitem0 = GameObject.Find("ui_item");
-        GameObject ui_item_1 = uiitem0.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
+        GameObject content1 = uiitem0.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
         // Destroy is deferred, so the coroutine waits one frame for the vertical layout to be
         // gone. A GridLayoutGroup cannot be added while another layout group is still on the same
         // object.
-        if (ui_item_1.GetComponent<VerticalLayoutGroup>()) {
-            Destroy(ui_item_1.GetComponent<VerticalLayoutGroup>());
+        if (content1.GetComponent<VerticalLayoutGroup>()) {
+            Destroy(content1.GetComponent<VerticalLayoutGroup>());
             yield return null;
         }
-        if (!ui_item_1.GetComponent<GridLayoutGroup>()) {
-            GridLayoutGroup gd0 = ui_item_1.AddComponent<GridLayoutGroup>();
+        if (!content1.GetComponent<GridLayoutGroup>()) {
+            GridLayoutGroup gd0 = content1.AddComponent<GridLayoutGroup>();
             gd0.cellSize = new Vector2(308, 528);
             gd0.spacing = new Vector2(45, 25);
         }
@@ -434,31 +434,31 @@ public partial class gamestart : MonoBehaviour {
             return;
         });
 
-        GameObject ui_item_11 = uiitem0.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
+        GameObject content = uiitem0.transform.Find("Image").Find("scrollrect").Find("content").gameObject;
         // Destroy is deferred to the end of the frame, so the child count does not change while
         // this loop runs and every old card is removed. The new cards added below share the parent
         // until then.
-        for (int i0 = 0; i0 < ui_item_11.transform.childCount; i0++) {
-            Destroy(ui_item_11.transform.GetChild(i0).gameObject);
+        for (int i0 = 0; i0 < content.transform.childCount; i0++) {
+            Destroy(content.transform.GetChild(i0).gameObject);
         }
 
-        List<int> li0 = new List<int>();
-        int ncheck = 0;
+        List<int> keepnum = new List<int>();
+        int keepcount = 0;
         int i = 1;
         //读取所有门票及徽章
         while (sf["item1_" + i] != string.Empty) {
             if (sf["item1_" + i] != "-1") {
-                li0.Add(i);
-                ncheck++;
+                keepnum.Add(i);
+                keepcount++;
             }
             i++;
         }
         // Walks the list backwards, so the highest index is added to the grid first and ends up at
         // the top.
-        for (int i0 = li0.Count - 1; i0 >= 0; i0--) {
-            i = li0[i0];
+        for (int i0 = keepnum.Count - 1; i0 >= 0; i0--) {
+            i = keepnum[i0];
             GameObject ui_keep_bt = (GameObject)Instantiate((GameObject)myload("ui/ui_keep_bt", typeof(GameObject)));
-            ui_keep_bt.transform.SetParent(ui_item_11.transform);
+            ui_keep_bt.transform.SetParent(content.transform);
             ui_keep_bt.name = "ui_itembt" + i;
             RectTransform rn0 = ui_keep_bt.GetComponent<RectTransform>();
             rn0.localScale = new Vector3(1, 1, 1);
@@ -482,8 +482,8 @@ public partial class gamestart : MonoBehaviour {
         }
         // The count only includes entries that are not "-1". It is shown against the "keepbox"
         // capacity, for example 3 of 10 as "3/10".
-        tf["tempkeepallnum"] = numtostr(ncheck);
-        settext(uiitem0.transform.Find("ui_item_num").gameObject.GetComponent<Text>(), ncheck + "/" + sf["keepbox"]);
+        tf["tempkeepallnum"] = numtostr(keepcount);
+        settext(uiitem0.transform.Find("ui_item_num").gameObject.GetComponent<Text>(), keepcount + "/" + sf["keepbox"]);
 
     }
 }

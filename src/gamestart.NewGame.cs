@@ -272,7 +272,7 @@ public partial class gamestart : MonoBehaviour
 			tf["tomain"]="1";
 		}
 		int i = 1;
-		bool noKeep = false;
+		bool hasKeep = false;
 		// Entries item1_1, item1_2 and so on are scanned until the first empty one, so a gap ends
 		// the scan. "-1" marks an unused slot. Any other value means at least one kept character
 		// exists, and the player is asked whether to use it.
@@ -280,12 +280,12 @@ public partial class gamestart : MonoBehaviour
 		{
 			if (sf["item1_"+i]!="-1")
 			{
-				noKeep = true;
+				hasKeep = true;
 				break;
 			}
 			i++;
 		}
-		if (noKeep)
+		if (hasKeep)
 		{
 			showchoose(af["askusekeep"],"*usekeep","*creat4cha2");
 		}else{

@@ -438,8 +438,8 @@ public partial class gamestart : MonoBehaviour  {
 			// rows.
 			clone2.name="ui_itembt"+i5;
 			clone2.GetComponent<Button>().enabled=true;
-			RectTransform backRect = clone2.GetComponent<RectTransform>();
-			backRect.localScale = new Vector3(1f,1f,1f);	
+			RectTransform clonert2 = clone2.GetComponent<RectTransform>();
+			clonert2.localScale = new Vector3(1f,1f,1f);	
 
 			settext(clone2.transform.Find("Text0").gameObject.GetComponent<Text>(),af["keep"+sf["item1_"+i5+"c"]]);	
 			settext(clone2.transform.Find("Text1").gameObject.GetComponent<Text>(),af["ui_item_bt1_t1"]);	
@@ -547,8 +547,8 @@ public partial class gamestart : MonoBehaviour  {
 				clone2.transform.SetParent(content.transform);
 				clone2.name="ui_itembt"+i2;
 				clone2.GetComponent<Button>().enabled=true;
-				RectTransform backRect = clone2.GetComponent<RectTransform>();
-				backRect.localScale = new Vector3(1f,1f,1f);	
+				RectTransform clonert2 = clone2.GetComponent<RectTransform>();
+				clonert2.localScale = new Vector3(1f,1f,1f);	
 
 				settext(clone2.transform.Find("Text0").gameObject.GetComponent<Text>(),af["coin"+i2]);	
 				settext(clone2.transform.Find("Text1").gameObject.GetComponent<Text>(),af["coin"+i2+"t"]);	

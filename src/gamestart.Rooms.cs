@@ -368,15 +368,15 @@ public partial class gamestart : MonoBehaviour {
 		thisButton.onClick.AddListener (delegate() {
 			disrelist();
 		});
-		GameObject yunikusitu = clone1.transform.Find("Image/scrollrect/content").gameObject;
-		for (int i = 0; i < yunikusitu.transform.childCount; i++) {
-			Destroy (yunikusitu.transform.GetChild(i).gameObject);
+		GameObject content = clone1.transform.Find("Image/scrollrect/content").gameObject;
+		for (int i = 0; i < content.transform.childCount; i++) {
+			Destroy (content.transform.GetChild(i).gameObject);
 		}
 		// Shows the nine rank entries 0 to 8. An entry is drawn highlighted when its "e1" flag is
 		// "2" and greyed out otherwise.
 		for (int i = 0; i <= 8; i++){
 			GameObject clone3 = (GameObject)Instantiate (myload("ui/ui_relistbt",typeof(GameObject)));
-			clone3.transform.SetParent (yunikusitu.transform);
+			clone3.transform.SetParent (content.transform);
 			clone3.name = "ui_itembt"+i;
 			RectTransform rect1 = clone3.GetComponent<RectTransform> ();
 			rect1.localScale = new Vector3 (1f, 1f, 1F);

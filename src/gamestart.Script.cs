@@ -299,8 +299,8 @@ public partial class gamestart:MonoBehaviour{
                 // Splits on runs of spaces or "=" that are followed by an even number of double
                 // quotes, so separators inside quoted values do not split. The quote group always
                 // takes part (empty when there are no quotes), so Split returns it after every token.
-                string mytalk = "[ =]+(?=((?:[^\"]*\"[^\"]*\")*)[^\"]*$)";
-                string[] arg0 = Regex.Split(str, mytalk, RegexOptions.IgnoreCase);
+                string pattern = "[ =]+(?=((?:[^\"]*\"[^\"]*\")*)[^\"]*$)";
+                string[] arg0 = Regex.Split(str, pattern, RegexOptions.IgnoreCase);
                 string sa = string.Empty;
                 for (int i = 0; i < arg0.Length; i++)
                 {

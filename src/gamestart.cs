@@ -116,14 +116,14 @@ public partial class gamestart : MonoBehaviour {
     		}
     		temp = temp.Insert(4," ");
     		temp = temp.Insert(9," ");
-    		bool isok=false;
+    		bool exists=false;
     		foreach(string o in oarr){
     			if(o==temp){
-    				isok=true;
+    				exists=true;
     				break;
     			}
     		}
-    		if(!isok){
+    		if(!exists){
     			oarr.Add(temp);
     			newarr.Add(temp);
     		}

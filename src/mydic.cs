@@ -3,14 +3,14 @@ using System.Collections.Generic;
 public class mydic
 {
     private Dictionary<string, string> values = new Dictionary<string, string>();
-    private Dictionary<string, string> values1 = new Dictionary<string, string>();
+    private Dictionary<string, string> changes = new Dictionary<string, string>();
     public mydic()
     {
 
     }
     /// <summary>
     /// Replaces the stored values with the given dictionary itself, not a copy, and leaves the
-    /// pending changes in values1 as they are.
+    /// pending changes as they are.
     /// </summary>
     public void setvalues(Dictionary<string, string> temp)
     {
@@ -20,7 +20,7 @@ public class mydic
     public void clear()
     {
         values.Clear();
-        values1.Clear();
+        changes.Clear();
     }
 
     public string this[string i]
@@ -38,12 +38,12 @@ public class mydic
                 return string.Empty;
             }
         }
-        // Every write also goes into values1, which collects the changes made since the last
+        // Every write also goes into changes, which collects what was written since the last
         // reupdata or clearupdata.
         set
         {
             values[i] = value;
-            values1[i] = value;
+            changes[i] = value;
         }
     }
 
@@ -53,8 +53,8 @@ public class mydic
     /// </summary>
     public Dictionary<string, string> reupdata()
     {
-        Dictionary<string, string> re = values1;
-        values1 = new Dictionary<string, string>();
+        Dictionary<string, string> re = changes;
+        changes = new Dictionary<string, string>();
         return re;
     }
 
@@ -63,13 +63,13 @@ public class mydic
     /// </summary>
     public string reupdatatext()
     {
-        string re = Newtonsoft.Json.JsonConvert.SerializeObject(values1);
+        string re = Newtonsoft.Json.JsonConvert.SerializeObject(changes);
         clearupdata();
         return re;
     }
 
     public void clearupdata()
     {
-        values1 = new Dictionary<string, string>();
+        changes = new Dictionary<string, string>();
     }
 }

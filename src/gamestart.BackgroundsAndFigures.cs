@@ -8,7 +8,7 @@ using UnityEngine;
 
 public partial class gamestart : MonoBehaviour
 {
-    System.Collections.IEnumerator fadeinbg(string name0, string func, float time = 0.8f, float x = 0f, float y = 0f)
+    IEnumerator fadeinbg(string name0, string func, float time = 0.8f, float x = 0f, float y = 0f)
     {
         int nn = 0;if (func == "readscript") { nn = scriptnum; }
         mylog("fadeinbg_" + name0);
@@ -72,7 +72,7 @@ public partial class gamestart : MonoBehaviour
             }
         }
     }
-    System.Collections.IEnumerator fadeoutbg(string func, float time = 0.8f)
+    IEnumerator fadeoutbg(string func, float time = 0.8f)
     {
         mylog("fadeoutbg_");
         int nn = 0;
@@ -191,7 +191,7 @@ public partial class gamestart : MonoBehaviour
             }
         }
     }
-    System.Collections.IEnumerator changeface(string pos, string facenums, bool inm = false)
+    IEnumerator changeface(string pos, string facenums, bool inm = false)
     {
         mylog("changeface");
         if (fgstorage.ContainsKey(pos))
@@ -559,7 +559,7 @@ public partial class gamestart : MonoBehaviour
             }
         }
     }
-    System.Collections.IEnumerator disfg(Dictionary<string, string> elm, string func = "")
+    IEnumerator disfg(Dictionary<string, string> elm, string func = "")
     {
         mylog("disfg");
         int nn = 0;if (func == "readscript") { nn = scriptnum; }

@@ -483,7 +483,7 @@ public partial class gamestart : MonoBehaviour
 
                     // The hair clone is destroyed once the first-pass captures are done; the face
                     // captures for later expressions render without it.
-                    Destroy((UnityEngine.Object)clonehair);
+                    Destroy(clonehair);
                     Resources.UnloadUnusedAssets();
                 }
                 // A face image is stored per expression, as face0, face1 and so on, matching the
@@ -509,8 +509,8 @@ public partial class gamestart : MonoBehaviour
             }
             // The off-screen clones are destroyed only after all captures are taken, and creatdone
             // is raised last so waiting code sees finished images.
-            Destroy((UnityEngine.Object)cloneface);
-            Destroy((UnityEngine.Object)clonebody);
+            Destroy(cloneface);
+            Destroy(clonebody);
             Resources.UnloadUnusedAssets();
             creatdone = true;
             diswaiticon();

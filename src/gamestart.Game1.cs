@@ -516,7 +516,7 @@ public partial class gamestart : MonoBehaviour
         float mw = strtonumf(af["game1max" + tf["temprank"]]) * 2;
         // gametouch can drop below zero from misses, so the ratio is clamped to 0..1 before
         // driving the bar.
-        float msw = (float)gametouch / mw;
+        float msw = gametouch / mw;
         if (msw > 1)
         {
             msw = 1;
@@ -548,7 +548,7 @@ public partial class gamestart : MonoBehaviour
         GameObject currobj = GameObject.Find("ui_game1");
         //更新slider游标
         float mw = strtonumf(af["game1max" + tf["temprank"]]) * 2;
-        float msw = (float)gametouch / mw;
+        float msw = gametouch / mw;
         if (msw > 1)
         {
             msw = 1;
@@ -697,7 +697,7 @@ public partial class gamestart : MonoBehaviour
             float xi = strtonumf(af["gamecoe"]);
             // Experience = touches × rank factor × global coefficient × grade factor, truncated to
             // int. With zero or negative touches the loop below never runs.
-            int addnum = (int)((float)gametouch * strtonumf(af["game" + tf["type"] + "exp" + tf["temprank"]]) * xi * strtonumf(af["gamec" + gamec]));
+            int addnum = (int)(gametouch * strtonumf(af["game" + tf["type"] + "exp" + tf["temprank"]]) * xi * strtonumf(af["gamec" + gamec]));
             if (sf["tempuseitem"] == "1")
             {
                 // The item doubles the gain. tempuseitem is reset to "0" at the start of every
@@ -733,7 +733,7 @@ public partial class gamestart : MonoBehaviour
                 {
                     nexp = nexp + addnum;
                 }
-                float expp = ((float)nexp / (float)needc);
+                float expp = ((float)nexp / needc);
                 if (expp > 1)
                 {
                     expp = 1;

@@ -328,8 +328,8 @@ public partial class gamestart : MonoBehaviour {
 		
 		int time=game1list.Count;
 
-		string[] mytag0 = System.Text.RegularExpressions.Regex.Split(af["game2tag0"], "、",System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-		string[] mytag1 = System.Text.RegularExpressions.Regex.Split(af["game2tag1"], "、",System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+		string[] mytag0 = Regex.Split(af["game2tag0"], "、",RegexOptions.IgnoreCase);
+		string[] mytag1 = Regex.Split(af["game2tag1"], "、",RegexOptions.IgnoreCase);
 		
 		int pos = 0;
 		
@@ -384,19 +384,19 @@ public partial class gamestart : MonoBehaviour {
 				
 				string mytext="";
 				if(ran==0){
-					mytext=mytag0[UnityEngine.Random.Range(0,mytag0.Length)];
-					UnityEngine.Color buttonNormalColor=(UnityEngine.Color)new Color32(231, 231, 255, 255);
-					UnityEngine.Color textNormalColor=(UnityEngine.Color)new Color32(102, 125, 182, 255);
+					mytext=mytag0[Random.Range(0,mytag0.Length)];
+					Color buttonNormalColor=new Color32(231, 231, 255, 255);
+					Color textNormalColor=new Color32(102, 125, 182, 255);
 					float onlyrandomval=Random.value;
 					// About 30% of words get the yellow style, 30% green, and 40% keep the default
 					// blue.
 					if(onlyrandomval<0.3){
-						buttonNormalColor=(UnityEngine.Color)new Color32(252, 255, 231, 255);
-						textNormalColor=(UnityEngine.Color)new Color32(182, 176, 102, 255);
+						buttonNormalColor=new Color32(252, 255, 231, 255);
+						textNormalColor=new Color32(182, 176, 102, 255);
 					}
 					else if(onlyrandomval<0.6){
-						buttonNormalColor=(UnityEngine.Color)new Color32(231, 255, 240, 255);
-						textNormalColor=(UnityEngine.Color)new Color32(102, 182, 115, 255);
+						buttonNormalColor=new Color32(231, 255, 240, 255);
+						textNormalColor=new Color32(102, 182, 115, 255);
 					}
 					
 					ColorBlock cb = backbt.colors;
@@ -411,7 +411,7 @@ public partial class gamestart : MonoBehaviour {
 				}
 				
 				if(ran==1){
-					mytext=mytag1[UnityEngine.Random.Range(0,mytag1.Length)];
+					mytext=mytag1[Random.Range(0,mytag1.Length)];
 					backbt.onClick.AddListener(() =>
 					{
 						StartCoroutine (game2touch(1,clone3.name.Substring(2)));

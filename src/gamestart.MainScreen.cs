@@ -177,7 +177,7 @@ public partial class gamestart : MonoBehaviour {
         // the fade are attached only when the bar is first created, so rebuilding it this way
         // never stacks a second listener.
         if (GameObject.Find("ui_top")) {
-            GameObject ui_top1 = (GameObject)GameObject.Find("ui_top");
+            GameObject ui_top1 = GameObject.Find("ui_top");
             settext(ui_top1.transform.Find("bg/Text1").gameObject.GetComponent<Text>(), remon());          //第?月
             settext(ui_top1.transform.Find("bg/Text3").gameObject.GetComponent<Text>(), reday());           //星期?
             ui_top1.transform.Find("bg/timeimg").gameObject.GetComponent<Image>().sprite = (Sprite)myload("ui/ui_timeico" + sf["time"], typeof(Sprite));
@@ -224,7 +224,7 @@ public partial class gamestart : MonoBehaviour {
     /// 音乐设置面板
     /// </summary>
     private void showmusicset() {
-        GameObject ui_musicset = (GameObject)Instantiate((GameObject)myload("ui/ui_musicset", typeof(GameObject)));
+        GameObject ui_musicset = Instantiate((GameObject)myload("ui/ui_musicset", typeof(GameObject)));
         ui_musicset.transform.SetParent(myui.transform);
         Resources.UnloadUnusedAssets();
         RectTransform rn0 = ui_musicset.GetComponent<RectTransform>();
@@ -457,7 +457,7 @@ public partial class gamestart : MonoBehaviour {
         // the top.
         for (int i0 = keepnum.Count - 1; i0 >= 0; i0--) {
             i = keepnum[i0];
-            GameObject ui_keep_bt = (GameObject)Instantiate((GameObject)myload("ui/ui_keep_bt", typeof(GameObject)));
+            GameObject ui_keep_bt = Instantiate((GameObject)myload("ui/ui_keep_bt", typeof(GameObject)));
             ui_keep_bt.transform.SetParent(content.transform);
             ui_keep_bt.name = "ui_itembt" + i;
             RectTransform rn0 = ui_keep_bt.GetComponent<RectTransform>();

@@ -365,12 +365,12 @@ void allclear()
 		settext(ui_keep.transform.Find("Image/Text").gameObject.GetComponent<Text>(), "0/3");
 		settext(ui_keep.transform.Find("tipimage/Text").gameObject.GetComponent<Text>(), af["ui_manual_usekeep1"]);
 		
-		UnityEngine.UI.Button bt = ui_keep.transform.Find("enterbt").gameObject.GetComponent<UnityEngine.UI.Button>();
+		Button bt = ui_keep.transform.Find("enterbt").gameObject.GetComponent<Button>();
 		bt.interactable = false;
 		bt.onClick.RemoveAllListeners();
 		bt.onClick.AddListener(() => {playse1("page", "0"); enterusekeep();});
 		
-		bt = ui_keep.transform.Find("backbt").gameObject.GetComponent<UnityEngine.UI.Button>();
+		bt = ui_keep.transform.Find("backbt").gameObject.GetComponent<Button>();
 		bt.interactable = true;
 		bt.onClick.RemoveAllListeners();
 		bt.onClick.AddListener(() => {playse1("page", "0"); disusekeep();});
@@ -396,7 +396,7 @@ void allclear()
 			GameObject clone3 = Instantiate<GameObject>((GameObject)myload("ui/ui_keep_bt", typeof(GameObject)));
 			clone3.transform.SetParent(uicontent.transform);
 			clone3.name = "ui_keepbt"+i;
-			clone3.GetComponent<UnityEngine.UI.Button>().enabled = true;
+			clone3.GetComponent<Button>().enabled = true;
 			RectTransform rect = clone3.GetComponent<RectTransform>();
 			rect.localScale = new Vector3(1, 1, 1);
 			settext(clone3.transform.Find("Text0").gameObject.GetComponent<Text>(), af["keep"+sf["item1_"+i+"c"]]);
@@ -404,14 +404,14 @@ void allclear()
 			settext(clone3.transform.Find("Button/Text").gameObject.GetComponent<Text>(), sf["item1_"+i+"name"]);
 			clone3.transform.Find("Image1").gameObject.GetComponent<Image>().sprite = (Sprite)myload("ui/keep"+sf["item1_"+i+"c"], typeof(Sprite));
 			clone3.transform.Find("Image").gameObject.SetActive(false);
-			UnityEngine.UI.Button mybt = clone3.gameObject.GetComponent<UnityEngine.UI.Button>();
+			Button mybt = clone3.gameObject.GetComponent<Button>();
 			mybt.enabled = true;
 			mybt.onClick.RemoveAllListeners();
 			// The handler reads the index back from the button name by cutting off the
 			// nine-character "ui_keepbt" prefix, so "ui_keepbt12" gives "12". Renaming the prefab
 			// clone means changing this offset.
 			mybt.onClick.AddListener(() => {playse1("page", "0"); chooseusekeepbt(clone3.name.Substring(9));}); 
-			mybt = clone3.transform.Find("Button").gameObject.GetComponent<UnityEngine.UI.Button>();
+			mybt = clone3.transform.Find("Button").gameObject.GetComponent<Button>();
 			mybt.onClick.RemoveAllListeners();
 			// The value is copied into a local so each row's lambda captures its own entry rather
 			// than the loop's shared variable.
@@ -451,9 +451,9 @@ void allclear()
 			settext(ui_keep.transform.Find("Image").Find("Text").gameObject.GetComponent<Text>(), keepselc+"/"+max);
 			if (keepselc > 0)
 			{
-				ui_keep.transform.Find("enterbt").gameObject.GetComponent<UnityEngine.UI.Button>().interactable = true;
+				ui_keep.transform.Find("enterbt").gameObject.GetComponent<Button>().interactable = true;
 			}else{
-				ui_keep.transform.Find("enterbt").gameObject.GetComponent<UnityEngine.UI.Button>().interactable = false;
+				ui_keep.transform.Find("enterbt").gameObject.GetComponent<Button>().interactable = false;
 			}
 			return;
 		}
@@ -477,7 +477,7 @@ void allclear()
 		settext(ui_keep.transform.Find("Image").Find("Text").gameObject.GetComponent<Text>(), keepselc+"/"+max);
 		if (keepselc > 0)
 		{
-			ui_keep.transform.Find("enterbt").gameObject.GetComponent<UnityEngine.UI.Button>().interactable = true;
+			ui_keep.transform.Find("enterbt").gameObject.GetComponent<Button>().interactable = true;
 		}
 	}
 	

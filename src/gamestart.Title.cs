@@ -448,10 +448,10 @@ public partial class gamestart : MonoBehaviour {
 			clone.transform.Find ("Image").gameObject.SetActive (false);
 			clone.name = "ui_itembt" + tempdic["sqlid"];
 			if (tempdic ["type"] == "0") {
-				clone.transform.Find ("Image1").gameObject.GetComponent<UnityEngine.UI.Image> ().sprite = (Sprite)myload ("ui/keep" + tempdic ["id_c"], typeof(Sprite));
+				clone.transform.Find ("Image1").gameObject.GetComponent<Image> ().sprite = (Sprite)myload ("ui/keep" + tempdic ["id_c"], typeof(Sprite));
 			}
 			if (tempdic ["type"] == "1") {
-				clone.transform.Find ("Image1").gameObject.GetComponent<UnityEngine.UI.Image> ().sprite = (Sprite)myload ("ui/" + tempdic ["id_c"], typeof(Sprite));
+				clone.transform.Find ("Image1").gameObject.GetComponent<Image> ().sprite = (Sprite)myload ("ui/" + tempdic ["id_c"], typeof(Sprite));
 			}
 			Button mybt = clone.gameObject.GetComponent<Button> ();
 			mybt.onClick.RemoveAllListeners ();

@@ -98,7 +98,7 @@ public partial class gamestart : MonoBehaviour {
     	List<string> oarr = new List<string>();
     	List<string> newarr = new List<string>();
 
-    	TextAsset content_asset = (TextAsset)Resources.Load(@"CHS/actnum", typeof(TextAsset)) as TextAsset;
+    	TextAsset content_asset = (TextAsset)Resources.Load(@"CHS/actnum", typeof(TextAsset));
 		string[] texts = Regex.Split(content_asset.text, "\n", RegexOptions.IgnoreCase); 
 		foreach (string s in texts)
 		{	
@@ -435,7 +435,7 @@ public partial class gamestart : MonoBehaviour {
 			// After ten consecutive failures the localized nonet text is shown and the counter
 			// resets; a failing afset1 restarts afset instead of clearing to the start.
 			if(neterror>=10){
-				TextAsset content_asset = (TextAsset)Resources.Load(mylanguage+"nonet", typeof(TextAsset)) as TextAsset;
+				TextAsset content_asset = (TextAsset)Resources.Load(mylanguage+"nonet", typeof(TextAsset));
 				string temp1 = content_asset.text;
 				showalert(temp1);
 				neterror=0;

@@ -85,14 +85,12 @@ public class FaceSwapper : MonoBehaviour
 
     public void changepos()
     {
-        string name0 = "fg_myy";
-        StartCoroutine(changeface(name0, 0, 0));
+        StartCoroutine(changeface("fg_myy", 0, 0));
     }
 
     public void changepos0()
     {
-        string name0 = "fg_myy";
-        StartCoroutine(changeface(name0, 4, 2));
+        StartCoroutine(changeface("fg_myy", 4, 2));
     }
 
     /// <summary>

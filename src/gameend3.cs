@@ -12,10 +12,9 @@ public class gameend3 : MonoBehaviour
     /// </summary>
     public void playse()
     {
-        string str = "opse";
         AudioSource se = GameObject.Find("se1").GetComponent<AudioSource>();
 
-        se.clip = (AudioClip)Resources.Load("se/" + str, typeof(AudioClip));
+        se.clip = (AudioClip)Resources.Load("se/opse", typeof(AudioClip));
         se.Play();
     }
 

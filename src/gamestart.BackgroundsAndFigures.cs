@@ -206,8 +206,7 @@ public partial class gamestart : MonoBehaviour
                 name0 = "cha" + tf["tempnum"];
                 name2 = "chara" + sf["cha" + tf["tempnum"] + "_chara"];
             }
-            var temp = af["p_" + name2];
-            List<int> sh1 = JsonConvert.DeserializeObject<List<int>>(temp);
+            List<int> sh1 = JsonConvert.DeserializeObject<List<int>>(af["p_" + name2]);
             var posenum = 0;
             if (facenum < sh1.Count)
             {
@@ -216,8 +215,7 @@ public partial class gamestart : MonoBehaviour
             if (name0.Substring(0, 3) == "cha")
             {
                 var an = clone0.GetComponent<Animator>();
-                var pn1 = an.GetInteger("posenum");
-                if (pn1 != posenum)
+                if (an.GetInteger("posenum") != posenum)
                 {
                     an.SetInteger("posenum", posenum);
                     an = clone0.transform.Find("spine0/spine1/spine2/neck/face/hair").GetComponent<Animator>();
@@ -247,8 +245,7 @@ public partial class gamestart : MonoBehaviour
             else
             {
                 var an = clone0.GetComponent<Animator>();
-                var pn1 = an.GetInteger("posenum");
-                if (pn1 != posenum)
+                if (an.GetInteger("posenum") != posenum)
                 {
                     an.SetInteger("posenum", posenum);
                     if (!inm)
@@ -463,8 +460,7 @@ public partial class gamestart : MonoBehaviour
                 s1.color = new Color(1, 1, 1, alpha);
                 yield return null;
             }
-            var temp2 = GameObject.Find("bg").transform.Find("bgbg").gameObject;
-            GameObject.Destroy(temp2);
+            GameObject.Destroy(GameObject.Find("bg").transform.Find("bgbg").gameObject);
             yield return null;
             clone.transform.localPosition = new Vector3(x, y, -1);
             clone2.transform.localPosition = new Vector3(0, 0, 0);

@@ -327,9 +327,8 @@ public partial class gamestart : MonoBehaviour {
     if (ui_face)
     {
       Animator an = ui_face.GetComponent<Animator>();
-      int num = an.GetInteger("posenum");
       // Waits for the pose animation only when the pose actually changes.
-      if (num != posenum)
+      if (an.GetInteger("posenum") != posenum)
       {
         an.SetInteger("posenum", posenum);
         yield return new WaitForSeconds(0.3f);
@@ -475,8 +474,7 @@ public partial class gamestart : MonoBehaviour {
       }
       else if (mylanguage == "EN/")
       {
-        string s0 = " .,-";
-        char[] separator = s0.ToCharArray();
+        char[] separator = " .,-".ToCharArray();
         int num0 = chtext.LastIndexOfAny(separator, chtext.Length - num2 - num1);
         if (num0 < 1)
         {
@@ -586,8 +584,7 @@ public partial class gamestart : MonoBehaviour {
     if (!checknet())
     {
       TextAsset txr = Resources.Load(mylanguage + "nonet", typeof(TextAsset)) as TextAsset;
-      string s1 = txr.text;
-      showalert(s1, "afset", false, false);
+      showalert(txr.text, "afset", false, false);
       return;
     }
     // The server is sent the language folder and the app version.
@@ -610,10 +607,9 @@ public partial class gamestart : MonoBehaviour {
 
   void afset1()
   {
-    string serverdata = tf["sf"];
     // sf is cleared before the server data loads. afset2 then fills it from the reward reply.
     sf.clear();
-    af.setvalues(JsonConvert.DeserializeObject<Dictionary<string, string>>(serverdata));
+    af.setvalues(JsonConvert.DeserializeObject<Dictionary<string, string>>(tf["sf"]));
     this.lrx();
     // A restart notice stops the start sequence here.
     if (af["onrestart"] == "1")
@@ -650,8 +646,7 @@ public partial class gamestart : MonoBehaviour {
   }
   void afset2()
   {
-    string serverdata = tf["sf"];
-    sf.setvalues(JsonConvert.DeserializeObject<Dictionary<string, string>>(serverdata));
+    sf.setvalues(JsonConvert.DeserializeObject<Dictionary<string, string>>(tf["sf"]));
     this.cleartostart();
   }
   //在androidact的输入框中每4位后插入空格

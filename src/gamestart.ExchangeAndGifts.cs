@@ -113,8 +113,7 @@ public partial class gamestart : MonoBehaviour
         settext(new_obj.transform.Find("bt1/Text").gameObject.GetComponent<Text>(),af["ui_itembt1"]);
         settext(new_obj.transform.Find("backbt/Text").gameObject.GetComponent<Text>(),af["ui_back"]);
         settext(new_obj.transform.Find("enterbt/Text").gameObject.GetComponent<Text>(),af["ui_enter"]);
-        string all=af["pri"+num+"c"];
-        settext(new_obj.transform.Find("Image/Text").gameObject.GetComponent<Text>(),"0/"+all);
+        settext(new_obj.transform.Find("Image/Text").gameObject.GetComponent<Text>(),"0/"+af["pri"+num+"c"]);
 
         Button t_bt=new_obj.transform.Find("enterbt").gameObject.GetComponent<Button>();
         t_bt.interactable=false;

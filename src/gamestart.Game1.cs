@@ -433,8 +433,7 @@ public partial class gamestart : MonoBehaviour
                     RectTransform rect2 = bg1.GetComponent<RectTransform>();
                     rect2.localScale = new Vector3(1, 1, 1);
                     rect2.localPosition = new Vector3(0, 0, 0);
-                    int x1 = -172 - 66 * tempn;
-                    rect2.anchoredPosition = new Vector2(x1, 8);
+                    rect2.anchoredPosition = new Vector2(-172 - 66 * tempn, 8);
                     if (tempn < 3)
                     {
                         Destroy(bg1.transform.Find("Image").gameObject);
@@ -633,8 +632,7 @@ public partial class gamestart : MonoBehaviour
         settext(currobj.transform.Find("Image/Text1").gameObject.GetComponent<Text>(), te1);
         // The fill is the saved experience over the amount the current level needs. No clamp is
         // applied here.
-        float t = (float)strtonum(sf["cha" + tf["tempnum"] + "_game" + tf["type"] + "exp"]) / reexp(strtonum(te1));
-        currobj.transform.Find("Image/Image/Image").gameObject.GetComponent<Image>().fillAmount = t;
+        currobj.transform.Find("Image/Image/Image").gameObject.GetComponent<Image>().fillAmount = (float)strtonum(sf["cha" + tf["tempnum"] + "_game" + tf["type"] + "exp"]) / reexp(strtonum(te1));
         StartCoroutine(FadeIn(currobj, 0.3f, "gameover3", 0, 0, false));
 
 

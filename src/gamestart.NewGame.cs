@@ -11,8 +11,7 @@ public partial class gamestart : MonoBehaviour
 {
 	void getreward2()
 	{
-		string saves = tf["sf"];
-		sf.setvalues(JsonConvert.DeserializeObject<Dictionary<string, string>>(saves));
+		sf.setvalues(JsonConvert.DeserializeObject<Dictionary<string, string>>(tf["sf"]));
 		GameObject ui_opg1 = GameObject.Find("ui_opg1");
 		// The badge over opbt3 is hidden when the count is zero or below, and the count text is
 		// only written when it is positive.
@@ -195,8 +194,7 @@ public partial class gamestart : MonoBehaviour
 			nameedit.transform.Find("fg").gameObject.GetComponent<RectTransform>().localPosition = new Vector3(op.x,op.y-200,0);
 		}
 		
-		string defaulname = sf["heroine_name"];
-		settext(nameedit.transform.Find("bg").Find("InputField").Find("Placeholder").gameObject.GetComponent<Text>(), defaulname);
+		settext(nameedit.transform.Find("bg").Find("InputField").Find("Placeholder").gameObject.GetComponent<Text>(), sf["heroine_name"]);
 		
 		settext(nameedit.transform.Find("bg").Find("Image").Find("Text").gameObject.GetComponent<Text>(), af["nameeditt0"]);
 		settext(nameedit.transform.Find("bg").Find("Text1").gameObject.GetComponent<Text>(), af["nameeditt1"]);

@@ -477,10 +477,8 @@ public partial class gamestart : MonoBehaviour  {
 	}
 	private void salekeep01()
 	{
-		string temp=tf["tempitem"];
-		
 		// The row's busy marker is shown while the sale request is pending.
-		GameObject.Find("ui_shop").transform.Find("Image/scrollrect/content/ui_itembt"+temp+"/Image").gameObject.SetActive(true);
+		GameObject.Find("ui_shop").transform.Find("Image/scrollrect/content/ui_itembt"+tf["tempitem"]+"/Image").gameObject.SetActive(true);
 
 		salekeep1();
 	}

@@ -220,10 +220,9 @@ public partial class gamestart:MonoBehaviour{
         if (target != string.Empty){
             for (int i = 0; i < myarr.Count; i++)
             {
-                string str1 = myarr[i];
                 // A label must match a whole trimmed command exactly, for example "*label". Only
                 // the first match is used.
-                if (str1 == target){
+                if (myarr[i] == target){
                     spritenum = i;
                     readscript(scriptnum);
                     return;
@@ -337,8 +336,7 @@ public partial class gamestart:MonoBehaviour{
                 }
                 if (comname == "wait")
                 {
-                    float num2 = strtonumf(p["time"]);
-                    StartCoroutine(waittime(num2));
+                    StartCoroutine(waittime(strtonumf(p["time"])));
                     return false;
                 }
                 if (comname == "jump")
@@ -586,14 +584,12 @@ public partial class gamestart:MonoBehaviour{
                 }
                 if (comname == "hnickname1")
                 {
-                    string text2 = af["hnickname1"];
-                    showch(text2);
+                    showch(af["hnickname1"]);
                     return true;
                 }
                 if (comname == "hnickname2")
                 {
-                    string text3 = sf["heroine_name"];
-                    showch(text3);
+                    showch(sf["heroine_name"]);
                     return true;
                 }
                 if (comname == "hnickname")
@@ -612,8 +608,7 @@ public partial class gamestart:MonoBehaviour{
                 }
                 if (comname == "cnickname1")
                 {
-                    string text5 = sf["cha" + tf["tempnum"] + "_namel"] + af["cnickname1"];
-                    showch(text5);
+                    showch(sf["cha" + tf["tempnum"] + "_namel"] + af["cnickname1"]);
                     return true;
                 }
                 if (comname == "cnickname")
@@ -643,8 +638,7 @@ public partial class gamestart:MonoBehaviour{
                 }
                 if (comname == "cnickname2")
                 {
-                    string text7 = sf["cha" + tf["tempnum"] + "_namel"] + af["cnickname2"];
-                    showch(text7);
+                    showch(sf["cha" + tf["tempnum"] + "_namel"] + af["cnickname2"]);
                     return true;
                 }
                 if (comname == "tro")
@@ -683,8 +677,7 @@ public partial class gamestart:MonoBehaviour{
                         text9 = sf["cha" + tf["tempnum"] + "_opn"];
                         if (sf["cha" + tf["tempnum"] + "_type"]=="1"){
                             string[] text11=af["ah" + sf["cha" + tf["tempnum"] + "_ah1"]].Split('、');
-                            string text12 = text11[strtonum(sf["cha" + tf["tempnum"] + "_ah2"])];
-                            text9 = text12 + text9;
+                            text9 = text11[strtonum(sf["cha" + tf["tempnum"] + "_ah2"])] + text9;
                         }
                     }
                     showch(text9);
@@ -693,16 +686,14 @@ public partial class gamestart:MonoBehaviour{
                 // Uses the character numbered by sf["vnum"] instead of tf["tempnum"].
                 if (comname.StartsWith("vcha"))
                 {
-                    string text9 = sf["cha" + sf["vnum"] + comname.Substring(4)];
-                    showch(text9);
+                    showch(sf["cha" + sf["vnum"] + comname.Substring(4)]);
                     return true;
                 }
                 if (comname.StartsWith("var"))
                 {
                     // Skips 4 characters, so a separator after "var" is expected, for example
                     // "var_x" reads sf["x"].
-                    string text9 = sf[comname.Substring(4)];
-                    showch(text9);
+                    showch(sf[comname.Substring(4)]);
                     return true;
                 }
             }

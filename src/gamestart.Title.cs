@@ -22,8 +22,7 @@ public partial class gamestart : MonoBehaviour {
 		rt.offsetMin = new Vector2(0, 0);
 		rt.offsetMax = new Vector2(0, 0);
 		clone.name = "ui_opg1";
-		string myVersion = Application.version;
-		settext (clone.transform.Find ("vtext").gameObject.GetComponent<Text>(), " v" + myVersion + " ©2018 by Meldavex Networks");
+		settext (clone.transform.Find ("vtext").gameObject.GetComponent<Text>(), " v" + Application.version + " ©2018 by Meldavex Networks");
 		settext(clone.transform.Find("opbt0/Button/Text").gameObject.GetComponent<Text>(), af["opbt0"]);
 		settext(clone.transform.Find("opbt1/Text").gameObject.GetComponent<Text>(), af["opbt1"]);
 		settext(clone.transform.Find("opbt4/Text").gameObject.GetComponent<Text>(), af["opbt4"]);
@@ -328,8 +327,7 @@ public partial class gamestart : MonoBehaviour {
 	}
 
 	private void checkreward1(){
-		string tempstr = tf ["sf"];
-		Dictionary<string, string> tempdic= JsonConvert.DeserializeObject<Dictionary<string, string>>(tempstr);
+		Dictionary<string, string> tempdic= JsonConvert.DeserializeObject<Dictionary<string, string>>(tf ["sf"]);
 		sf.setvalues (tempdic);
 		GameObject myObj = GameObject.Find ("ui_opg1");
 		if (strtonum(sf["num"]) <= 0) {

@@ -436,8 +436,7 @@ public partial class gamestart : MonoBehaviour {
 			// resets; a failing afset1 restarts afset instead of clearing to the start.
 			if(neterror>=10){
 				TextAsset content_asset = (TextAsset)Resources.Load(mylanguage+"nonet", typeof(TextAsset));
-				string temp1 = content_asset.text;
-				showalert(temp1);
+				showalert(content_asset.text);
 				neterror=0;
 				if(func=="afset1"){
 					afset();

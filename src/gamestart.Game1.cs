@@ -95,7 +95,7 @@ public partial class gamestart : MonoBehaviour
             showalert(af["nomoney"], string.Empty, false, false);//没钱
             return;
         }
-        // Money is deducted before the server call at 101, and the call only receives the rank and
+        // Money is deducted before the server call in gogame12, and the call only receives the rank and
         // character.
         sf["money"] = numtostr(money2 - money1);
         changemoney();
@@ -354,7 +354,7 @@ public partial class gamestart : MonoBehaviour
         game1ontouch = 1;
         bool cancheck = true;
         // noskip going false (skip button) ends the loop at once. For state 1 this jumps straight
-        // to game over at 419 instead of starting the play pass.
+        // to game over instead of starting the play pass.
         while (dx > rect.anchoredPosition.x && noskip)
         {
             // The strip scrolls 66 units, one row, every 0.4 seconds, whatever the frame rate.
@@ -373,7 +373,7 @@ public partial class gamestart : MonoBehaviour
                 rect1.sizeDelta = new Vector2(rect1.sizeDelta.x + width, rect1.sizeDelta.y);
             }
             // The hit window for each 66-unit cell is decided once, when px passes 38. cancheck keeps
-            // the check from firing again until the next cell starts at 380.
+            // the check from firing again until the next cell starts (px reaches 66).
             if (px >= 38 && cancheck)
             {
                 cancheck = false;

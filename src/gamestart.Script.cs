@@ -70,8 +70,8 @@ public partial class gamestart:MonoBehaviour{
             RectTransform rect=clone.GetComponent<RectTransform>();
             rect.localScale=new Vector3(1,1,1);
             rect.anchoredPosition=new Vector2(px+35*i,py-150*i);
-            // The name must stay "ui_listbt" plus the loop index, because the click handler on
-            // line 71 parses the index out of it to pick the matching entry of tempd.
+            // The name must stay "ui_listbt" plus the loop index, because the click handler below
+            // parses the index out of it to pick the matching entry of tempd.
             clone.name="ui_listbt"+i;
             settext(clone.transform.Find("Text").gameObject.GetComponent<Text>(),tempt[i]);
             Button bt=clone.GetComponent<Button>();
@@ -79,7 +79,7 @@ public partial class gamestart:MonoBehaviour{
             bt.onClick.AddListener(() => {
                 playse1("page","0",false);
                 // Each button's index is read back from its own name: "ui_listbt" is 9 characters,
-                // so Substring(9) yields the digits appended on line 65. Renaming the prefix
+                // so Substring(9) yields the digits appended above. Renaming the prefix
                 // shifts this offset and picks the wrong target.
                 SendMessage(tempd[strtonum(clone.name.Substring(9))]);
             });
@@ -900,7 +900,7 @@ public partial class gamestart:MonoBehaviour{
             RectTransform rect=temp.GetComponent<RectTransform>();
             float dx=rect.anchoredPosition.x+x;
             float dy=rect.anchoredPosition.y+y;
-            // bt stops the loop once either axis reaches its target. The snap on line 854 then
+            // bt stops the loop once either axis reaches its target. The snap after the loop then
             // sets both axes exactly.
             bool bt=true;
             float alltime=0;
@@ -1076,7 +1076,7 @@ public partial class gamestart:MonoBehaviour{
         float ax=x+rect.localPosition.x;
         float ay=y+rect.localPosition.y;
         float alltime=0;
-        // Exact float comparison. The time limit on line 993 and the snap on line 1018 are what
+        // Exact float comparison. The time limit in the loop and the snap after it are what
         // guarantee the move ends at the target.
         while (rect.localPosition.x!=ax || rect.localPosition.y!=ay)
         {

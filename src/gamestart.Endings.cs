@@ -49,7 +49,7 @@ public partial class gamestart : MonoBehaviour
         // Collects the positions of the placeholder images, in character order. The second loop
         // uses the same test, so it takes back exactly as many positions as were added here.
         List<Vector2> slotpos = new List<Vector2>();
-        for (int i = 1; i <= 3; i++)
+        for (int i = 1; i <= _chanum; i++)
         {
             if (sf["cha" + i + "_end"] == "1" || sf["cha" + i + "_end"] == "2" || sf["cha" + i + "_end"] == "3")
             {
@@ -73,7 +73,7 @@ public partial class gamestart : MonoBehaviour
 
 
 
-        for (int i = 1; i <= 3; i++)
+        for (int i = 1; i <= _chanum; i++)
         {
             if (sf["cha" + i + "_end"] == "1" || sf["cha" + i + "_end"] == "2" || sf["cha" + i + "_end"] == "3")
             {
@@ -323,7 +323,7 @@ public partial class gamestart : MonoBehaviour
         sf["day"] = "12";
 
         showtop0();
-        for (int i = 1; i <= 3; i++)
+        for (int i = 1; i <= _chanum; i++)
         {
             // Characters whose "_equit" is "2" get no tally card and add nothing to the money.
             if (sf["cha" + i + "_equit"] != "2")

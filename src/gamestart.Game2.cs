@@ -10,14 +10,14 @@ public partial class gamestart : MonoBehaviour {
 	/* GAME 2 */
 	void gogame20() {
 		//show basic ui
-		GameObject recordclone = (GameObject)Instantiate (myload("ui/ui_selectrank", typeof(GameObject)));
-		recordclone.transform.SetParent(myui.transform);
+		GameObject currobj = (GameObject)Instantiate (myload("ui/ui_selectrank", typeof(GameObject)));
+		currobj.transform.SetParent(myui.transform);
 		Resources.UnloadUnusedAssets();
-		RectTransform rectTransform = recordclone.GetComponent<RectTransform>();
+		RectTransform rectTransform = currobj.GetComponent<RectTransform>();
 		rectTransform.localScale = new Vector3(1f,1f,1f);
 		rectTransform.offsetMin = new Vector2(0,0);
 		rectTransform.offsetMax = new Vector2(0,0);
-		recordclone.name = "ui_selectrank";
+		currobj.name = "ui_selectrank";
 		
 		
 		//text
@@ -36,11 +36,11 @@ public partial class gamestart : MonoBehaviour {
 		else{
 			tempmag+= af["nopre"];
 		}
-		settext(recordclone.transform.Find("title/Text").gameObject.GetComponent<Text>(),af["ui_gogame2rank"]+tempmag);
-		settext(recordclone.transform.Find("backbt/Text").gameObject.GetComponent<Text>(),af["ui_back"]);
+		settext(currobj.transform.Find("title/Text").gameObject.GetComponent<Text>(),af["ui_gogame2rank"]+tempmag);
+		settext(currobj.transform.Find("backbt/Text").gameObject.GetComponent<Text>(),af["ui_back"]);
 		
 		//button
-		Button backbt = recordclone.transform.Find("backbt").gameObject.GetComponent<Button>();
+		Button backbt = currobj.transform.Find("backbt").gameObject.GetComponent<Button>();
 		backbt.onClick.RemoveAllListeners();
 		backbt.onClick.AddListener(() =>
 		{
@@ -51,7 +51,7 @@ public partial class gamestart : MonoBehaviour {
 		
 		
 		//item rank
-		GameObject content = recordclone.transform.Find ("Image/scrollrect/content").gameObject;
+		GameObject content = currobj.transform.Find ("Image/scrollrect/content").gameObject;
 		
 		// Clears any leftover rank buttons so reopening the panel never stacks duplicates. Destroy
 		// is deferred to the end of the frame, so childCount does not shrink while this loop runs.
@@ -86,7 +86,7 @@ public partial class gamestart : MonoBehaviour {
 			}
 		}
 		
-		StartCoroutine (FadeIn (recordclone, 0.3f,string.Empty,0f,0f,false));
+		StartCoroutine (FadeIn (currobj, 0.3f,string.Empty,0f,0f,false));
 		
 		
 	}
@@ -147,14 +147,14 @@ public partial class gamestart : MonoBehaviour {
 	void showgame2tutor(){
 		
 		
-		GameObject recordclone = (GameObject)Instantiate (myload("ui/ui_game2tutor", typeof(GameObject)));
-		recordclone.transform.SetParent(myui.transform);
+		GameObject currobj = (GameObject)Instantiate (myload("ui/ui_game2tutor", typeof(GameObject)));
+		currobj.transform.SetParent(myui.transform);
 		Resources.UnloadUnusedAssets();
-		RectTransform rectTransform = recordclone.GetComponent<RectTransform>();
+		RectTransform rectTransform = currobj.GetComponent<RectTransform>();
 		rectTransform.localScale = new Vector3(1f,1f,1f);
 		rectTransform.offsetMin = new Vector2(0,0);
 		rectTransform.offsetMax = new Vector2(0,0);
-		recordclone.name = "ui_gametutor";
+		currobj.name = "ui_gametutor";
 		
 		float scaley=1f;
 		// On screens with an aspect ratio of 2 or wider, the tutorial image is squashed vertically
@@ -162,13 +162,13 @@ public partial class gamestart : MonoBehaviour {
 		if(Camera.main.aspect>=2f){
 			scaley=0.74f;
 		}
-		recordclone.transform.Find("Image").localScale=new Vector3(1f,scaley,1f);
+		currobj.transform.Find("Image").localScale=new Vector3(1f,scaley,1f);
 		
 		
-		settext(recordclone.transform.Find("Image1/Text").gameObject.GetComponent<Text>(),string.Empty);
+		settext(currobj.transform.Find("Image1/Text").gameObject.GetComponent<Text>(),string.Empty);
 		
 		tf ["t1"] ="0";
-		StartCoroutine (FadeIn (recordclone, 0.3f,"showgame2tutor0",0f,0f,false));
+		StartCoroutine (FadeIn (currobj, 0.3f,"showgame2tutor0",0f,0f,false));
 		
 	}
 	
@@ -178,9 +178,9 @@ public partial class gamestart : MonoBehaviour {
 	/// tutorial.
 	/// </summary>
 	void showgame2tutor0(){
-		GameObject recordclone = GameObject.Find("ui_gametutor").transform.Find("Image1/Text").gameObject;
-		settext(recordclone.GetComponent<Text>(),af["game2tutor"+ tf ["t1"] ]);
-		StartCoroutine (FadeIn (recordclone, 0.3f,"showgame2tutor01",0f,0f,false));
+		GameObject onetext = GameObject.Find("ui_gametutor").transform.Find("Image1/Text").gameObject;
+		settext(onetext.GetComponent<Text>(),af["game2tutor"+ tf ["t1"] ]);
+		StartCoroutine (FadeIn (onetext, 0.3f,"showgame2tutor01",0f,0f,false));
 		
 		if(tf ["t1"]=="1"){
 			GameObject.Find("ui_gametutor").transform.Find("Image/tip1").gameObject.SetActive(true);
@@ -199,9 +199,9 @@ public partial class gamestart : MonoBehaviour {
 		}
 		if(tf ["t1"]=="5"){
 			GameObject.Find("ui_gametutor").transform.Find("Image/tip4").gameObject.SetActive(false);
-			GameObject recordclone1 = GameObject.Find("ui_gametutor").transform.Find("Image/tip5").gameObject;
-			settext(recordclone1.transform.Find("Text").gameObject.GetComponent<Text>(),af["item2"]);
-			StartCoroutine (FadeIn (recordclone1, 0.3f,string.Empty,0f,0f,false));
+			GameObject tip5 = GameObject.Find("ui_gametutor").transform.Find("Image/tip5").gameObject;
+			settext(tip5.transform.Find("Text").gameObject.GetComponent<Text>(),af["item2"]);
+			StartCoroutine (FadeIn (tip5, 0.3f,string.Empty,0f,0f,false));
 		}
 		
 	}
@@ -209,18 +209,18 @@ public partial class gamestart : MonoBehaviour {
 	void showgame2tutor01(){
 		// A full-screen touch catcher waits for one tap to move to the next page. It is destroyed
 		// on that tap, so only one catcher exists at a time.
-		GameObject recordclone = (GameObject)Instantiate (myload("ui/screentouch", typeof(GameObject)));
-		recordclone.transform.SetParent(myui.transform);
+		GameObject currobj = (GameObject)Instantiate (myload("ui/screentouch", typeof(GameObject)));
+		currobj.transform.SetParent(myui.transform);
 		Resources.UnloadUnusedAssets();
-		RectTransform rectTransform = recordclone.GetComponent<RectTransform>();
+		RectTransform rectTransform = currobj.GetComponent<RectTransform>();
 		rectTransform.anchoredPosition=new Vector3(0f,0f,0f);
 		rectTransform.offsetMin = new Vector2(0,0);
 		rectTransform.offsetMax = new Vector2(0,0);
-		recordclone.transform.localPosition = new Vector3(1f,1f,1f);
-		recordclone.transform.localScale = new Vector3(1f,1f,1f);
-		recordclone.name = "screentouch";
+		currobj.transform.localPosition = new Vector3(1f,1f,1f);
+		currobj.transform.localScale = new Vector3(1f,1f,1f);
+		currobj.name = "screentouch";
 		
-		Button eventbt = recordclone.GetComponent<Button>();
+		Button eventbt = currobj.GetComponent<Button>();
 		eventbt.onClick.AddListener(() =>
 		{
 			showgame2tutor02();
@@ -229,7 +229,7 @@ public partial class gamestart : MonoBehaviour {
 	
 	void showgame2tutor02(){
 		Destroy (GameObject.Find("screentouch"));
-		GameObject recordclone = GameObject.Find("ui_gametutor").transform.Find("Image1/Text").gameObject;
+		GameObject onetext = GameObject.Find("ui_gametutor").transform.Find("Image1/Text").gameObject;
 		tf ["t1"]=numtostr(strtonum(tf ["t1"])+1);
 		// Page "6" is one past the last page, so the whole tutorial fades out and the game starts.
 		if(tf ["t1"]=="6"){
@@ -239,7 +239,7 @@ public partial class gamestart : MonoBehaviour {
 			
 		}
 		else{
-			StartCoroutine (FadeOut (recordclone, 0.3f,"showgame2tutor0",0f,0f,false,null));
+			StartCoroutine (FadeOut (onetext, 0.3f,"showgame2tutor0",0f,0f,false,null));
 		}
 	}
 	
@@ -287,23 +287,23 @@ public partial class gamestart : MonoBehaviour {
 		
 		size1 = size1 + 6;
 		
-		GameObject recordclone = (GameObject)Instantiate (myload("ui/ui_game2", typeof(GameObject)));
-		recordclone.transform.SetParent(myui.transform);
+		GameObject currobj = (GameObject)Instantiate (myload("ui/ui_game2", typeof(GameObject)));
+		currobj.transform.SetParent(myui.transform);
 		Resources.UnloadUnusedAssets();
-		RectTransform rectTransform = recordclone.GetComponent<RectTransform>();
+		RectTransform rectTransform = currobj.GetComponent<RectTransform>();
 		rectTransform.localScale = new Vector3(1f,1f,1f);
 		rectTransform.localPosition = new Vector3(0f,0f,0f);
 		rectTransform.offsetMin = new Vector2(0,0);
 		rectTransform.offsetMax = new Vector2(0,0);
-		recordclone.name = "ui_game2";
+		currobj.name = "ui_game2";
 		
 		// The counter shows ticks divided by 3, which is roughly seconds. For example, 24 saved
 		// slots plus 6 gives 30 ticks, shown as "10/10".
-		settext(recordclone.transform.Find("num").gameObject.GetComponent<Text>(),(size1/3).ToString()+"/"+(size1/3).ToString());
-		settext(recordclone.transform.Find("bar/Text").gameObject.GetComponent<Text>(),af["ui_game1_t1"]);
-		recordclone.transform.Find("bar/Image/Image").gameObject.GetComponent<Image>().fillAmount=0;
+		settext(currobj.transform.Find("num").gameObject.GetComponent<Text>(),(size1/3).ToString()+"/"+(size1/3).ToString());
+		settext(currobj.transform.Find("bar/Text").gameObject.GetComponent<Text>(),af["ui_game1_t1"]);
+		currobj.transform.Find("bar/Image/Image").gameObject.GetComponent<Image>().fillAmount=0;
 		
-		Button backbt = recordclone.transform.Find("Button").gameObject.GetComponent<Button>();
+		Button backbt = currobj.transform.Find("Button").gameObject.GetComponent<Button>();
 		backbt.onClick.RemoveAllListeners();
 		// noskip is the flag the spawn loop checks each tick; skipgame1 can clear it to end the
 		// round early.
@@ -314,7 +314,7 @@ public partial class gamestart : MonoBehaviour {
 			skipgame1();
 		});
 		
-		StartCoroutine (FadeIn (recordclone, 0.6f,"showgame21",0f,0f,false));
+		StartCoroutine (FadeIn (currobj, 0.6f,"showgame21",0f,0f,false));
 		
 
 	}
@@ -711,7 +711,7 @@ public partial class gamestart : MonoBehaviour {
 		int itemp1 = strtonum (sf ["time"]);
 
 		for (int i=0; i<=1; i++) {
-			for(int j=1;j<=3;j++){
+			for(int j=1;j<=_chanum;j++){
 				string myscript="cha"+j+"_dayevent"+i;
 				if (sf [myscript] != string.Empty) {
 					if (i != 0) {
@@ -781,7 +781,7 @@ public partial class gamestart : MonoBehaviour {
 			jumpscript (string.Empty);
 			return;
 		}
-		for (int j=1; j<=3; j++) {
+		for (int j=1; j<=_chanum; j++) {
 			string myscript="cha"+j+"_dayevent2";
 			if (sf [myscript] != string.Empty) {
 				playbgm ("bgm9");

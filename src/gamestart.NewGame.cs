@@ -97,7 +97,7 @@ public partial class gamestart : MonoBehaviour
 		// The base name table is reloaded first, then the three current characters are added
 		// unless their is1pic flag is "1". A name matching a base entry overwrites it.
 		fgtalk = JsonConvert.DeserializeObject<Dictionary<string, string>>(af["fg_name"]);
-		for (int i = 1; i <= 3; i++)
+		for (int i = 1; i <= _chanum; i++)
 		{
 			if(sf["cha"+i+"_is1pic"] != "1"){
 				fgtalk[sf["cha"+i+"_name"]] = "cha";
@@ -128,7 +128,7 @@ public partial class gamestart : MonoBehaviour
 	/// flag before the next starts, because they share that flag.
 	/// </summary>
 	IEnumerator calsf1 (string func = "startgame"){
-		for (int i = 1; i <= 3; i++)
+		for (int i = 1; i <= _chanum; i++)
 		{
 			creatdone = false;
 			StartCoroutine(creatcha ("cha"+i));
